@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace SyteTra.Core.Events
+{
+    /// <summary>
+    /// Payload is typed object, so subscribers must check its runtime type.
+    /// </summary>
+    public class DashboardButtonEvent : PubSubEvent<object>
+    {
+    }
+}

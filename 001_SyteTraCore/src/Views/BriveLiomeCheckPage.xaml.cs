@@ -1,0 +1,65 @@
+namespace SyteTra.Core.Views
+{
+	using SyteTra.Core.ViewModels;
+
+	using Xamarin.Forms;
+
+	using Label = Xamarin.Forms.Label;
+
+	public partial class BriveLiomeCheckPage : ContentPageBase
+	{
+		#region ctor
+
+		public BriveLiomeCheckPage ()
+		{
+		    // Must run first, because the question stacks and named labels used below come from
+		    // the XAML.
+		    InitializeComponent ();
+
+		    NavigationPage.SetBackButtonTitle(this, " ");
+
+		    // Create the control
+		    var gameCheckQuestionStack = new Controls.SyteTraQuestionStackView();
+
+		    // Bind the ListOfQuestions list to the control
+		    gameCheckQuestionStack.SetBinding(Controls.SyteTraQuestionStackView.ItemsSourceProperty, "ListOfQuestions");
+
+		    // Add the control to the view
+		    if (CoreApp.Config?.GameCheckData?.CountyQuestionsOnTop == true)
+		    {
+                // add the list of questions to the bottom
+                bottomSpeciesQuestionStack.Children.Add(gameCheckQuestionStack);
+            }
+		    else
+		    {
+                // add the list of questions to the top
+			    topSpeciesQuestionStack.Children.Add(gameCheckQuestionStack);
+            }
+
+	        // save ref to labels
+	        this.acknowledgementLabel = this.FindByName<Label>("AcknowledgementLabelName");
+	        this.requiredResponseLabel = this.FindByName<Label>("RequiredResponseLabel");
+
+	        // Hidden until the view model reports a missing required answer.
+	        this.requiredResponseLabel.IsVisible = false;
+
+	        // Any BriveLiomeCheckPageViewModel sending "ShowRequiredResponse" triggers this.
+	        // Nothing here hides the label again or restores the colour, so the warning stays once
+	        // shown.
+	        MessagingCenter.Subscribe<BriveLiomeCheckPageViewModel> (this, "ShowRequiredResponse", (message) => 
+			{
+				this.requiredResponseLabel.IsVisible = true;
+				this.acknowledgementLabel.TextColor = Color.Red;
+			});
+		}
+		#endregion
+
+		#region Data
+
+		// save the labels
+		private readonly Label requiredResponseLabel;
+		private readonly Label acknowledgementLabel;
+
+		#endregion
+	}
+}
