@@ -11,11 +11,11 @@ namespace SyteTra.Logging.MobileCenter
     {
         public bool CanExecute(LogParameter parameter)
         {
-            if (parameter.Type == LogType.Event)
+            if (parameter.Type == LogType.Track)
             {
                 return true;
             }
-            // Any type other than Event is accepted only with an exception attached.
+            // Any type other than Track is accepted only with an exception attached.
             if (parameter.Exception != null)
             {
                 return true;
@@ -25,13 +25,13 @@ namespace SyteTra.Logging.MobileCenter
 
         public void Execute(LogParameter parameter)
         {
-            // Types other than Event and Error are silently ignored.
+            // Track entries become events; Log entries are sent only as errors.
             switch (parameter.Type)
             {
-                case LogType.Event:
+                case LogType.Track:
                     Analytics.TrackEvent(parameter.Message, parameter.Data);
                     break;
-                case LogType.Error:
+                case LogType.Log:
                     if (parameter.Exception != null)
                     {
                         var data = parameter.Data ?? new Dictionary<string, string>();
