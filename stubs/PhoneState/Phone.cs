@@ -53,6 +53,20 @@ namespace PhoneState
         public static string Model { get; set; } = "Stand-in phone";
         public static string OsVersion { get; set; } = "9";
 
+        /// <summary>Whether the soft keyboard is up; KeyboardChanged fires on each change.</summary>
+        private static bool _keyboardVisible;
+        public static bool KeyboardVisible
+        {
+            get => _keyboardVisible;
+            set
+            {
+                if (_keyboardVisible == value) return;
+                _keyboardVisible = value;
+                KeyboardChanged?.Invoke(null, EventArgs.Empty);
+            }
+        }
+        public static event EventHandler KeyboardChanged;
+
         /// <summary>Text of the loading indicator shown now, or null.</summary>
         public static string Loading { get; set; }
 
