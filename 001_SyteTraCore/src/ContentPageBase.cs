@@ -9,7 +9,7 @@ namespace SyteTra.Core
         {
             // The resource indexer throws if "DefaultPageBackgroundColor" is not in application
             // resources, so it must be defined before any page is built.
-            this.BackgroundColor = (Color)Application.Current.Resources["DefaultPageBackgroundColor"];
+            this.BackgroundColor = (Color)Xamarin.Forms.Application.Current.Resources["DefaultPageBackgroundColor"];
             // iOS only: keeps content inside the safe area. Other platforms ignore it.
             this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
         }

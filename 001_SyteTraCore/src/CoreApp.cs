@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using SyteTra.Core.Events;
-using SyteTra.Core.Frameworks.EmbeddedConfig;
 using SyteTra.Core.Interfaces;
 using SyteTra.Core.Models;
 using SyteTra.Core.Services;
@@ -44,6 +43,11 @@ namespace SyteTra.Core
         /// </summary>
         /// <value>The name of the application.</value>
         public static string AppName { get; set; }
+
+        /// <summary>
+        /// The user's position as "latitude,longitude", set by the feeding times page.
+        /// </summary>
+        public static string UserLocation { get; set; }
 
         public static int CurrentTab { get; set; }
 
@@ -170,6 +174,7 @@ namespace SyteTra.Core
             Container.RegisterTypeForNavigation<SyteTraMentorsPage>();
             Container.RegisterTypeForNavigation<SyteTraMentorDetailsPage>();
             Container.RegisterTypeForNavigation<SyteTraMaintenance>();
+            Container.RegisterTypeForNavigation<GoLawHomePage>();
 
             // IVersionService and IPlatformNotificationService are not registered in this method,
             // so they must already be in the container before it is called.

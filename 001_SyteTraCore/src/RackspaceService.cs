@@ -210,7 +210,7 @@ namespace SyteTra.Core
                 var request = new RackspaceAuthRequest();
                 request.Credentials = new RackspaceCredentials() { UserName = user, ApiKey = key };
                 var req = request.ToString();
-                var response = await _httpClient.PostAsync("https://identity.api.rackspacecloud.com/v2.0/tokens/", new StringContent(req, Encoding.UTF8, "application/json"));
+                var response = await _httpClient.PostAsync(CoreApp.Config.GetUrl("RACKSPACEIDENTITYURL"), new StringContent(req, Encoding.UTF8, "application/json"));
             
                 if (response.IsSuccessStatusCode)
                 {
@@ -250,7 +250,7 @@ namespace SyteTra.Core
                     var dev = testMode ? "Test" : "Prod";
                     // Example: test mode, app "Foo", version 2.3 gives
                     // ".../ConfigFiles/Foo/Test/Foo_2_3.json".
-                    var configfileUri = string.Format("https://storage101.iad3.clouddrive.com/v1/MossoCloudFS_ACCOUNT_ID/ConfigFiles/{0}/{1}/{2}.json", CoreApp.AppName, dev, ConfigFileName);
+                    var configfileUri = string.Format(CoreApp.Config.GetUrl("RACKSPACESTORAGEURL") + "ConfigFiles/{0}/{1}/{2}.json", CoreApp.AppName, dev, ConfigFileName);
                     var configRequest = new HttpRequestMessage(HttpMethod.Get, configfileUri);
                     configRequest.Headers.Add("X-Auth-Token", _access.token.id);
 

@@ -20,7 +20,7 @@ namespace SyteTra.Core
         /// Deserializes with the shared Converter.Settings, not the defaults, so changes there
         /// affect this parse.
         /// </summary>
-        public static SolunarObject FromJson(string json) => JsonConvert.DeserializeObject<SolunarObject>(json, SyteTra.Core.Converter.Settings);
+        public static SolunarObject FromJson(string json) => JsonConvert.DeserializeObject<SolunarObject>(json, SyteTra.Core.Models.Converter.Settings);
     }
 
     /// <summary>

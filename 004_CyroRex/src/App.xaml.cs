@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace CyroRex
 {
-    [XamlFilePath("App.xaml")]
     public partial class App : SyteTraFormsApp
     {
         public App(Dictionary<string, object> notificationData = null)

@@ -1,5 +1,4 @@
 using SyteTra.Core.Extensions;
-using SyteTra.Core.ViewModels.BirdChecklist;
 using System;
 using Xamarin.Forms;
 

@@ -6,7 +6,6 @@ namespace SyteTra.Core.Controls
     /// <summary>
     /// Represents a single cell in a list of birds.
     /// </summary>
-    [XamlFilePath("Controls/BirdTaxonomyChecklistCellView.xaml")]
     public partial class BirdTaxonomyChecklistCellView : ViewCell
     {
         /// <summary>

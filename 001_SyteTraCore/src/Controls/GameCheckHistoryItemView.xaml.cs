@@ -220,7 +220,7 @@ namespace SyteTra.Core.Controls
                 default:
                     return "";
             }
-            FormQuestionsAndResponse[] response = answers.FormQuestionsAndResponses;
+            FormQuestionsAndResponse[] response = answers.FormQuestionsAndResponses.ToArray();
             foreach (FormQuestionsAndResponse r in response)
             {
                 if (r.Alias == descId)

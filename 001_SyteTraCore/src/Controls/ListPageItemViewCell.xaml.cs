@@ -1,5 +1,8 @@
 using Forms9Patch;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SyteTra.Core.ViewModels;
+using SyteTra.Core.Converters;
 
 namespace SyteTra.Core.Controls
 {
@@ -11,6 +14,9 @@ namespace SyteTra.Core.Controls
     {
         #region Constructors
 
+        /// <summary>
+        /// Created by the list page's item template, which styles it through dynamic resources.
+        /// </summary>
         public ListPageItemViewCell()
         {
             InitializeComponent();

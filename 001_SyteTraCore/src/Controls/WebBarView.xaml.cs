@@ -2,7 +2,6 @@ using System;
 using Microsoft.Practices.Unity;
 using Xamarin.Forms;
 
-using static SyteTra.Core.App;
 
 namespace SyteTra.Core.Controls
 {

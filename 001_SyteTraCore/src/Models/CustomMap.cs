@@ -1,4 +1,3 @@
-using SyteTra.Core.DataAccess;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -214,7 +214,7 @@ namespace SyteTra.Core.Services
                 logger.LogHigh("SAVEGAMECHECK", ex.Message, ex);
             }
 
-            return await Task.Run<GameCheckResult>(() => { return null; });
+            return await Task.Run<GameCheckResult>(() => { return (GameCheckResult)null; });
         }
 
         public static async Task Save()

@@ -896,7 +896,7 @@ namespace SyteTra.Core.Services
                 {
                     // Blocks the calling thread until the request finishes. The raw response is
                     // cached so the offline branch can return it later.
-                    var result = web.MakeWebRequest(url, _configService.Config.AuthString).Result;
+                    var result = web.MakeWebRequest(url, auth: _configService.Config.AuthString).Result;
                     if (result != null)
                     {
                         var counties = ((JToken)JObject.FromObject(result)).ToObject<GameCheckCwdCounties>();
@@ -933,7 +933,7 @@ namespace SyteTra.Core.Services
                 var web = new WebUtilities();
                 try
                 {
-                    var result = web.MakeWebRequest(url, _configService.Config.AuthString).Result;
+                    var result = web.MakeWebRequest(url, auth: _configService.Config.AuthString).Result;
                     //Save results to file incase there is a network outage
                     var serializedItem = result.ToString();
                     DependencyService.Get<IFileService>().SaveFile(this.harvestsamplelocations, serializedItem);

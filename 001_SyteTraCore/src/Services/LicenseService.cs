@@ -12,7 +12,6 @@ using System.Net;
 using SyteTra.Core.Models;
 using SyteTra.Core.Interfaces;
 using Xamarin.Forms;
-using SyteTra.Core.Notifications;
 using Foundation;
 using Prism.Events;
 using SyteTra.Core.Events;

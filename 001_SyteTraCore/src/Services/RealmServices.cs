@@ -240,6 +240,33 @@ namespace SyteTra.Core.Services
             
         }
 
+        /// <summary>
+        /// Customers matching every given field: a CID above 0, the start of a first or last name
+        /// (any case), a date of birth other than the default.
+        /// </summary>
+        public List<Customer> SearchForCustomer(int cid, string firstName, string lastName, DateTime DOB)
+        {
+            IEnumerable<Customer> customers = realm.All<Customer>();
+            if (cid > 0)
+                customers = customers.Where(c => c.Id == cid);
+            if (!string.IsNullOrWhiteSpace(firstName))
+                customers = customers.Where(c => c.FirstName != null && c.FirstName.StartsWith(firstName.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (!string.IsNullOrWhiteSpace(lastName))
+                customers = customers.Where(c => c.LastName != null && c.LastName.StartsWith(lastName.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (DOB != default(DateTime))
+                customers = customers.Where(c => c.BirthDate.Date == DOB.Date);
+            return customers.ToList();
+        }
+
+        /// <summary>
+        /// Scans of the last 30 days, newest first.
+        /// </summary>
+        public List<ScannedCustomer> GetHistory()
+        {
+            var since = DateTimeOffset.Now.AddDays(-30);
+            return realm.All<ScannedCustomer>().Where(s => s.ScanDate >= since).OrderByDescending(s => s.ScanDate).ToList();
+        }
+
         public bool CheckRealmDB()
         {
             IQueryable<Customer> customers = realm.All<Customer>();
@@ -260,7 +287,7 @@ namespace SyteTra.Core.Services
                 if (_access != null)
                 {
                     var mode = testMode ? "Test" : "Prod";
-                    string file = $"https://storage101.iad3.clouddrive.com/v1/MossoCloudFS_ACCOUNT_PLACEHOLDER/ConfigFiles/{CoreApp.AppName}/{mode}/{RealmFileName}.realm";
+                    string file = $"{_configService.Config.GetUrl("RACKSPACESTORAGEURL")}ConfigFiles/{CoreApp.AppName}/{mode}/{RealmFileName}.realm";
                     _logService.LogDebug(LOG_SOURCE, $"Downloading update for {mode}: {file}");
 
                     HttpRequestMessage message = new HttpRequestMessage(HttpMethod.Get, file);
@@ -329,7 +356,7 @@ namespace SyteTra.Core.Services
                 };
 
                 string requestBody = AuthRequest.ToString();
-                var response = await _httpClient.PostAsync("https://identity.api.rackspacecloud.com/v2.0/tokens/", new StringContent(requestBody, Encoding.UTF8, "application/json"));
+                var response = await _httpClient.PostAsync(_configService.Config.GetUrl("RACKSPACEIDENTITYURL"), new StringContent(requestBody, Encoding.UTF8, "application/json"));
                 if (response.IsSuccessStatusCode)
                 {
                     string result = await response.Content.ReadAsStringAsync();                    

@@ -56,7 +56,7 @@ namespace SyteTra.Core.Utilities
 
             try
             {
-                result = await webUtil.MakeWebRequest(url, "");
+                result = await webUtil.MakeWebRequest(url, auth: "");
 
                 // The web call hands back an untyped object, so it is wrapped in a JObject before
                 // binding to the response model.
@@ -262,7 +262,7 @@ namespace SyteTra.Core.Utilities
 
             try
             {
-                object jsonData = await webUtil.MakeWebRequest(lstr_TideUrl, "");
+                object jsonData = await webUtil.MakeWebRequest(lstr_TideUrl, auth: "");
 
                 List<Dictionary<string, string>> tideDataJson = await ParseTideJson(jsonData);
 

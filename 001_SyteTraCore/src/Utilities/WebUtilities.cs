@@ -274,7 +274,7 @@ namespace SyteTra.Core.Utilities
 
         public async Task<List<ZipCodeInfo>> MakeZipCodeInfoWebRequest(int zip)
         {
-            var url = "https://us-zipcode.api.smartystreets.com/lookup?auth-id=YOUR_AUTH_ID&zipcode=" + Convert.ToString(zip) + "&auth-token=YOUR_AUTH_TOKEN";
+            var url = CoreApp.Config.GetUrl("ZIPCODELOOKUPURL") + Convert.ToString(zip);
 
             using (HttpClient client = new HttpClient())
             {

@@ -17,7 +17,6 @@ using Xamarin.Forms;
 using Acr.UserDialogs;
 using SyteTra.Core.Interfaces;
 using SyteTra.Core.Events;
-using Logger = SyteTra.Logging.Logger;
 using SyteTra.Core.Controls.Forms;
 using System.Diagnostics;
 

@@ -533,7 +533,7 @@ namespace SyteTra.Core.ViewModels
             // "Not Registered?" appears in the draft when no token has been stored.
             String token = Plugin.Settings.CrossSettings.Current.GetValueOrDefault("DeviceToken", "Not Registered?");
              
-            _emailService.ShowDraft("Device Token", "Device Token = " + token);
+            _emailService.ShowDraft("Device Token", "Device Token = " + token, false, "");
         }
 
         private async void OnVersionTapped()

@@ -6,7 +6,6 @@ using Acr.UserDialogs;
 using SyteTra.Core.Interfaces;
 using SyteTra.Core.Models;
 using SyteTra.Core.ZipcodeInfo;
-using CoreApp = SyteTra.Core.Core.SyteTra;
 using SyteTra.Core.Utilities;
 using Prism.Commands;
 using Prism.Events;

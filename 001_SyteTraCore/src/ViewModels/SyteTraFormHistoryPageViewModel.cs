@@ -8,7 +8,6 @@ using Xamarin.Forms.Maps;
 using Acr.UserDialogs;
 using SyteTra.Core.Interfaces;
 using SyteTra.Core.Models.Forms;
-using SyteTra.Core.Models.Items;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Prism.Events;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using SyteTra.Core.Controls;
 using SyteTra.Core.Events;
-using SyteTra.Core.Helpers;
 using SyteTra.Core.Interfaces;
 using SyteTra.Core.Models;
 using SyteTra.Core.Models.Forms;
@@ -353,6 +352,44 @@ namespace SyteTra.Core.ViewModels
         private async Task DoSaveCommand()
         {
             await SaveForm();
+        }
+
+        /// <summary>
+        /// Checks each visible question by the game check's rules: an answer that can't be empty
+        /// must be given, and a number must be valid, of the expected digits and within its range.
+        /// The first failure is alerted.
+        /// </summary>
+        private bool ValidateData()
+        {
+            foreach (QuestionHelper question in ListOfQuestions)
+            {
+                if (!question.IsVisible)
+                    continue;
+                var q = question.Question;
+                var answer = q.Answer?.ToString();
+                if (string.IsNullOrEmpty(answer))
+                {
+                    if (q.CanBeEmpty)
+                        continue;
+                    _dialogService.DisplayAlertAsync(q.Text + " Required", "Please provide an answer for the question:\n\"" + q.Text + "\"", "OK");
+                    return false;
+                }
+                if (q.Type != QuestionType.Number)
+                    continue;
+                string error = null;
+                if (!decimal.TryParse(answer, out decimal number) || (!q.AllowDecimal && decimal.Truncate(number) != number))
+                    error = "Please enter a valid number for " + q.Text;
+                else if (q.ExpectedDigits > -1 && answer.Length != q.ExpectedDigits)
+                    error = string.Format("Please enter a {0} number for {1}.", q.ExpectedDigits, q.Text);
+                else if ((q.MinNumValue > 0 && number < (decimal)q.MinNumValue) || (q.MaxNumValue > 0 && number > (decimal)q.MaxNumValue))
+                    error = string.Format("Please enter a number between {0} and {1}", q.MinNumValue, q.MaxNumValue);
+                if (error != null)
+                {
+                    _dialogService.DisplayAlertAsync(q.Text + " Invalid", q.CustomErrorMessage ?? error, "OK");
+                    return false;
+                }
+            }
+            return true;
         }
 
         private async Task SaveForm()

@@ -20,6 +20,7 @@ using Plugin.Settings;
 using Xamarin.Forms;
 using System.Net.Http.Headers;
 using SyteTra.Core.Services;
+using SyteTra.Core.Views;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json;
 

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using SyteTra.Core.Models;
 using System.Linq;
 using System.Collections.ObjectModel;
-using CoreApp;
+using static SyteTra.Core.CoreApp;
 
 namespace SyteTra.Core.ViewModels
 {

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Prism.Navigation;
 using Prism.Services;
-using CoreApp;
+using static SyteTra.Core.CoreApp;
 using Prism.Commands;
 using SyteTra.Logging.Interfaces;
 using SyteTra.Core.Interfaces;

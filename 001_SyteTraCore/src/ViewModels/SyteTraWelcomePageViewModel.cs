@@ -11,7 +11,6 @@ using Prism.Events;
 using Plugin.Connectivity;
 using Plugin.Settings;
 using SyteTra.Core.Utilities;
-using SyteTra.Core.Logging;
 using SyteTra.Core.Models;
 using SyteTra.Core.Interfaces;
 using SyteTra.Logging.Interfaces;

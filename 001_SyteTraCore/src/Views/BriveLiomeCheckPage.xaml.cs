@@ -10,6 +10,9 @@ namespace SyteTra.Core.Views
 	{
 		#region ctor
 
+		/// <summary>
+		/// Wires up the XAML layout; the view model is attached by Prism autowiring.
+		/// </summary>
 		public BriveLiomeCheckPage ()
 		{
 		    // Must run first, because the question stacks and named labels used below come from

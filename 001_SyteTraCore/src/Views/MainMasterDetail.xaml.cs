@@ -14,7 +14,7 @@ using SyteTra.Core.Models;
 namespace SyteTra.Core.Views
 {
     public partial class MainMasterDetail :
-        MasterDetailPage, IMasterDetailPageOptions
+        Xamarin.Forms.MasterDetailPage, IMasterDetailPageOptions
     {
         private bool isLandscape;
         private double _width;

@@ -2,7 +2,6 @@ namespace SyteTra.Core.Views
 {
     using Converters;
     using Controls;
-    using DTOs;
     using Prism.Mvvm;
     using ViewModels;
     using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using SyteTra.Core.Controls;
 using SyteTra.Core.Converters;
-using SyteTra.Core.Forms;
 using SyteTra.Core.Utilities;
 using SyteTra.Core.ViewModels;
 using Prism.Mvvm;
@@ -23,17 +22,10 @@ namespace SyteTra.Core.Views
 		private Button WaterfowlBlindsButton;
 
 		/// <summary>
-		/// Resolves the view model through WrappedResolver.
+		/// For container navigation; the view model is attached by Prism autowiring.
 		/// </summary>
-		public SyteTraLicenseViewPage() : this(WrappedResolver.Get<SyteTraLicenseViewModel>())
+		public SyteTraLicenseViewPage() : this(null)
 		{
-		}
-
-		public SyteTraLicenseViewPage(SyteTraLicenseViewModel viewmodel)
-		{
-			InitializeComponent();
-
-			BindingContext = viewmodel;
 		}
 
 		/// <summary>
@@ -66,7 +58,7 @@ namespace SyteTra.Core.Views
 			Resources.Add("FlipBoolean", flipBoolean);
 
 			SetValue(ViewModelLocator.AutowireViewModelProperty, true);
-			SetBinding(Page.TitleProperty, "PageTitle");
+			this.SetBinding(Page.TitleProperty, "PageTitle");
 
 			var rootGrid = new Grid();
 

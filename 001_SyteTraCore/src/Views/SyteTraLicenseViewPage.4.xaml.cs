@@ -19,7 +19,7 @@ namespace SyteTra.Core.Views
 				NameScope.SetNameScope(cell, nameScope);
 
 				var licenseGrid = new Grid { Margin = new Thickness(8) };
-				nameScope.RegisterName("LicenseGrid", licenseGrid);
+				((INameScope)nameScope).RegisterName("LicenseGrid", licenseGrid);
 				if (licenseGrid.StyleId == null)
 					licenseGrid.StyleId = "LicenseGrid";
 
@@ -34,7 +34,7 @@ namespace SyteTra.Core.Views
 					FontSize = 18,
 					TextColor = Color.Green
 				};
-				nameScope.RegisterName("LicenseTitleLabel", licenseTitleLabel);
+				((INameScope)nameScope).RegisterName("LicenseTitleLabel", licenseTitleLabel);
 				if (licenseTitleLabel.StyleId == null)
 					licenseTitleLabel.StyleId = "LicenseTitleLabel";
 				// The dynamic resource overrides the font family at runtime, so the title follows

@@ -37,14 +37,14 @@ namespace SyteTra.Core.Views
 
             var config = ConfigService.GetLocalConfigurationStatic();
             ShowNativeView = config.NativeLicenseView;
-            // Each lookup name must equal an x:Name in the page's XAML exactly.
-            barcodeScrollView = this.FindByName<ScrollView>("BarcodeScrollView");
+            // The controls are built in code by InitializeComponent.
+            barcodeScrollView = BarcodeScrollView;
             barcodeScrollView.IsVisible = ShowNativeView;
-            customerDetailsPortrait = this.FindByName<Label>("CustomerDetailsPortait");
-            customerDetailsHorizontal = this.FindByName<Label>("CustomerDetailsLandscape");
-            customerNamePortrait = this.FindByName<Label>("CustomerNamePortrait");
-            customerNameHorizontal = this.FindByName<Label>("CustomerNameLandscape");
-            waterfowlBlindsButton = this.FindByName<Button>("WaterfowlBlindsButton");
+            customerDetailsPortrait = CustomerDetailsPortait;
+            customerDetailsHorizontal = CustomerDetailsLandscape;
+            customerNamePortrait = CustomerNamePortrait;
+            customerNameHorizontal = CustomerNameLandscape;
+            waterfowlBlindsButton = WaterfowlBlindsButton;
 
             // Matching is case-insensitive, so any casing of "virginia" in the URL shows the
             // button.
@@ -57,6 +57,10 @@ namespace SyteTra.Core.Views
                 waterfowlBlindsButton.IsVisible = false;
             }
         }
+
+        private object LoadLicenseTemplate() => CreateLicenseTemplate().CreateContent();
+
+        private object LoadWaterfowlBlindTemplate() => new dn().LoadDataTemplate();
 
         protected override void OnSizeAllocated(double width, double height)
         {

@@ -1,6 +1,6 @@
 namespace SyteTra.Core.Views
 {
-    public partial class SyteTraTrailListPage : global::SyteTra.Core.Views.ContentPageBase
+    public partial class SyteTraTrailListPage : global::SyteTra.Core.ContentPageBase
     {
         public SyteTraTrailListPage()
         {

@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 using CarouselView.FormsPlugin.Abstractions;
 using Prism.Mvvm;
 using SyteTra.Core.Converters;
+using SyteTra.Core.Controls;
 
 
 namespace SyteTra.Core.Views
@@ -10,6 +11,17 @@ namespace SyteTra.Core.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SyteTraTrailStopInfoPage : ContentPageBase
     {
+        private Label TrailStopLabel;
+        private Label LocationName;
+        private Label TrailLongDescription;
+        private StackLayout MoreInformation;
+        private Button MoreLessInfo;
+
+        public SyteTraTrailStopInfoPage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Builds the page in code; TaxonomyMode shows exactly one of the two checklist lists.
         /// </summary>
@@ -19,7 +31,7 @@ namespace SyteTra.Core.Views
             Resources = new ResourceDictionary();
             Resources.Add("FlipBoolean", flipBoolean);
             SetValue(ViewModelLocator.AutowireViewModelProperty, true);
-            SetBinding(Page.TitleProperty, "PageTitle");
+            this.SetBinding(Page.TitleProperty, "PageTitle");
 
             var scroll = new ScrollView
             {
@@ -453,6 +465,19 @@ namespace SyteTra.Core.Views
 
             scroll.Content = grid;
             Content = scroll;
+        }
+
+        private void __InitComponentRuntime()
+        {
+            // Must run before the lookups below; names exist in the page's name scope only after
+            // loading.
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof (SyteTraTrailStopInfoPage));
+            // Strings must match x:Name values in the layout, or the fields stay null.
+            TrailStopLabel = global::Xamarin.Forms.NameScopeExtensions.FindByName<Label> ((global::Xamarin.Forms.Element)this, "TrailStopLabel");
+            LocationName = global::Xamarin.Forms.NameScopeExtensions.FindByName<Label> ((global::Xamarin.Forms.Element)this, "LocationName");
+            TrailLongDescription = global::Xamarin.Forms.NameScopeExtensions.FindByName<Label> ((global::Xamarin.Forms.Element)this, "TrailLongDescription");
+            MoreInformation = global::Xamarin.Forms.NameScopeExtensions.FindByName<StackLayout>((global::Xamarin.Forms.Element)this , "MoreInformation");
+            MoreLessInfo = global::Xamarin.Forms.NameScopeExtensions.FindByName<Button>((global::Xamarin.Forms.Element)this , "MoreLessInfo");
         }
     }
 }

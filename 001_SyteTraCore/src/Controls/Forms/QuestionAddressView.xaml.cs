@@ -2,7 +2,6 @@ using Microsoft.Practices.Unity;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SyteTra.Core.Models.Database;
 
 namespace SyteTra.Core.Controls.Forms
 {

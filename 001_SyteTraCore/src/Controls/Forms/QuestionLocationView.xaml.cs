@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SyteTra.Core.Controls.Forms
 {
-    [XamlFilePath("Controls/Forms/QuestionLocationView.xaml")]
     public partial class QuestionLocationView
     {
         /// <summary>

@@ -1,15 +1,14 @@
 using System;
 using Xamarin.Forms;
+using SyteTra.Core.Services;
 using System.IO;
 using System.Threading.Tasks;
 
-using SyteTra.Core.BO;
 
 using Microsoft.Practices.Unity;
 using SyteTra.Logging.Interfaces;
 using SyteTra.Core.Interfaces;
 using SyteTra.Core.Models;
-using SyteTra.Core.BO.DTO;
 
 namespace SyteTra.Core.Controls.Forms
 {
