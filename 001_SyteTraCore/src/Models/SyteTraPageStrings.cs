@@ -1,45 +1,47 @@
 namespace SyteTra.Core.Models
 {
+    using System.ComponentModel;
+
     /// <summary>
     /// Property names raised by the page, tab, dashboard and location models.
     /// </summary>
     public static class SyteTraPageStrings
     {
-        public const string ActiveIcon = nameof(ActiveIcon);
-        public const string ActiveTabReplacementPage = nameof(ActiveTabReplacementPage);
-        public const string BackTitle = nameof(BackTitle);
-        public const string BarButtons = nameof(BarButtons);
-        public const string Config = nameof(Config);
-        public const string FABImage = nameof(FABImage);
-        public const string FABLink = nameof(FABLink);
-        public const string FABModal = nameof(FABModal);
-        public const string FABText = nameof(FABText);
-        public const string HasBarButtons = nameof(HasBarButtons);
-        public const string Icon = nameof(Icon);
-        public const string Id = nameof(Id);
-        public const string IsActive = nameof(IsActive);
-        public const string IsBusy = nameof(IsBusy);
-        public const string Link = nameof(Link);
-        public const string ListItems = nameof(ListItems);
-        public const string Location = nameof(Location);
-        public const string LogoImage = nameof(LogoImage);
-        public const string Name = nameof(Name);
-        public const string PageAlertAndroid = nameof(PageAlertAndroid);
-        public const string PageAlertFontSize = nameof(PageAlertFontSize);
-        public const string PageAlertiOS = nameof(PageAlertiOS);
-        public const string PageBackgroundImage = nameof(PageBackgroundImage);
-        public const string PageLink = nameof(PageLink);
-        public const string PageTitle = nameof(PageTitle);
-        public const string PageType = nameof(PageType);
-        public const string RedirectToExternalBrowser = nameof(RedirectToExternalBrowser);
-        public const string ReplacesActiveTab = nameof(ReplacesActiveTab);
-        public const string ShowButtons = nameof(ShowButtons);
-        public const string ShowFAB = nameof(ShowFAB);
-        public const string ShowPageBack = nameof(ShowPageBack);
-        public const string ShowTabBar = nameof(ShowTabBar);
-        public const string TargetType = nameof(TargetType);
-        public const string Text = nameof(Text);
-        public const string Type = nameof(Type);
+        public static readonly PropertyChangedEventArgs ActiveIcon = new PropertyChangedEventArgs(nameof(ActiveIcon));
+        public static readonly PropertyChangedEventArgs ActiveTabReplacementPage = new PropertyChangedEventArgs(nameof(ActiveTabReplacementPage));
+        public static readonly PropertyChangedEventArgs BackTitle = new PropertyChangedEventArgs(nameof(BackTitle));
+        public static readonly PropertyChangedEventArgs BarButtons = new PropertyChangedEventArgs(nameof(BarButtons));
+        public static readonly PropertyChangedEventArgs Config = new PropertyChangedEventArgs(nameof(Config));
+        public static readonly PropertyChangedEventArgs FABImage = new PropertyChangedEventArgs(nameof(FABImage));
+        public static readonly PropertyChangedEventArgs FABLink = new PropertyChangedEventArgs(nameof(FABLink));
+        public static readonly PropertyChangedEventArgs FABModal = new PropertyChangedEventArgs(nameof(FABModal));
+        public static readonly PropertyChangedEventArgs FABText = new PropertyChangedEventArgs(nameof(FABText));
+        public static readonly PropertyChangedEventArgs HasBarButtons = new PropertyChangedEventArgs(nameof(HasBarButtons));
+        public static readonly PropertyChangedEventArgs Icon = new PropertyChangedEventArgs(nameof(Icon));
+        public static readonly PropertyChangedEventArgs Id = new PropertyChangedEventArgs(nameof(Id));
+        public static readonly PropertyChangedEventArgs IsActive = new PropertyChangedEventArgs(nameof(IsActive));
+        public static readonly PropertyChangedEventArgs IsBusy = new PropertyChangedEventArgs(nameof(IsBusy));
+        public static readonly PropertyChangedEventArgs Link = new PropertyChangedEventArgs(nameof(Link));
+        public static readonly PropertyChangedEventArgs ListItems = new PropertyChangedEventArgs(nameof(ListItems));
+        public static readonly PropertyChangedEventArgs Location = new PropertyChangedEventArgs(nameof(Location));
+        public static readonly PropertyChangedEventArgs LogoImage = new PropertyChangedEventArgs(nameof(LogoImage));
+        public static readonly PropertyChangedEventArgs Name = new PropertyChangedEventArgs(nameof(Name));
+        public static readonly PropertyChangedEventArgs PageAlertAndroid = new PropertyChangedEventArgs(nameof(PageAlertAndroid));
+        public static readonly PropertyChangedEventArgs PageAlertFontSize = new PropertyChangedEventArgs(nameof(PageAlertFontSize));
+        public static readonly PropertyChangedEventArgs PageAlertiOS = new PropertyChangedEventArgs(nameof(PageAlertiOS));
+        public static readonly PropertyChangedEventArgs PageBackgroundImage = new PropertyChangedEventArgs(nameof(PageBackgroundImage));
+        public static readonly PropertyChangedEventArgs PageLink = new PropertyChangedEventArgs(nameof(PageLink));
+        public static readonly PropertyChangedEventArgs PageTitle = new PropertyChangedEventArgs(nameof(PageTitle));
+        public static readonly PropertyChangedEventArgs PageType = new PropertyChangedEventArgs(nameof(PageType));
+        public static readonly PropertyChangedEventArgs RedirectToExternalBrowser = new PropertyChangedEventArgs(nameof(RedirectToExternalBrowser));
+        public static readonly PropertyChangedEventArgs ReplacesActiveTab = new PropertyChangedEventArgs(nameof(ReplacesActiveTab));
+        public static readonly PropertyChangedEventArgs ShowButtons = new PropertyChangedEventArgs(nameof(ShowButtons));
+        public static readonly PropertyChangedEventArgs ShowFAB = new PropertyChangedEventArgs(nameof(ShowFAB));
+        public static readonly PropertyChangedEventArgs ShowPageBack = new PropertyChangedEventArgs(nameof(ShowPageBack));
+        public static readonly PropertyChangedEventArgs ShowTabBar = new PropertyChangedEventArgs(nameof(ShowTabBar));
+        public static readonly PropertyChangedEventArgs TargetType = new PropertyChangedEventArgs(nameof(TargetType));
+        public static readonly PropertyChangedEventArgs Text = new PropertyChangedEventArgs(nameof(Text));
+        public static readonly PropertyChangedEventArgs Type = new PropertyChangedEventArgs(nameof(Type));
     }
 
     /// <summary>
@@ -47,21 +49,21 @@ namespace SyteTra.Core.Models
     /// </summary>
     public static class Details
     {
-        public const string BackTitle = nameof(BackTitle);
-        public const string Icon = nameof(Icon);
-        public const string IconSource = nameof(IconSource);
-        public const string Link = nameof(Link);
-        public const string MenuTitle = nameof(MenuTitle);
-        public const string Name = nameof(Name);
-        public const string NavigationUrl = nameof(NavigationUrl);
-        public const string OpeninBrowser = nameof(OpeninBrowser);
-        public const string PageTitle = nameof(PageTitle);
-        public const string ShowPageBack = nameof(ShowPageBack);
-        public const string TabNumber = nameof(TabNumber);
-        public const string TargetType = nameof(TargetType);
-        public const string Text = nameof(Text);
-        public const string Type = nameof(Type);
-        public const string Url = nameof(Url);
+        public static readonly PropertyChangedEventArgs BackTitle = new PropertyChangedEventArgs(nameof(BackTitle));
+        public static readonly PropertyChangedEventArgs Icon = new PropertyChangedEventArgs(nameof(Icon));
+        public static readonly PropertyChangedEventArgs IconSource = new PropertyChangedEventArgs(nameof(IconSource));
+        public static readonly PropertyChangedEventArgs Link = new PropertyChangedEventArgs(nameof(Link));
+        public static readonly PropertyChangedEventArgs MenuTitle = new PropertyChangedEventArgs(nameof(MenuTitle));
+        public static readonly PropertyChangedEventArgs Name = new PropertyChangedEventArgs(nameof(Name));
+        public static readonly PropertyChangedEventArgs NavigationUrl = new PropertyChangedEventArgs(nameof(NavigationUrl));
+        public static readonly PropertyChangedEventArgs OpeninBrowser = new PropertyChangedEventArgs(nameof(OpeninBrowser));
+        public static readonly PropertyChangedEventArgs PageTitle = new PropertyChangedEventArgs(nameof(PageTitle));
+        public static readonly PropertyChangedEventArgs ShowPageBack = new PropertyChangedEventArgs(nameof(ShowPageBack));
+        public static readonly PropertyChangedEventArgs TabNumber = new PropertyChangedEventArgs(nameof(TabNumber));
+        public static readonly PropertyChangedEventArgs TargetType = new PropertyChangedEventArgs(nameof(TargetType));
+        public static readonly PropertyChangedEventArgs Text = new PropertyChangedEventArgs(nameof(Text));
+        public static readonly PropertyChangedEventArgs Type = new PropertyChangedEventArgs(nameof(Type));
+        public static readonly PropertyChangedEventArgs Url = new PropertyChangedEventArgs(nameof(Url));
     }
 
     /// <summary>
@@ -69,9 +71,9 @@ namespace SyteTra.Core.Models
     /// </summary>
     public static class MTConstants
     {
-        public const string CustomerId = nameof(CustomerId);
-        public const string CustomerID = nameof(CustomerID);
-        public const string DeviceId = nameof(DeviceId);
+        public static readonly PropertyChangedEventArgs CustomerId = new PropertyChangedEventArgs(nameof(CustomerId));
+        public static readonly PropertyChangedEventArgs CustomerID = new PropertyChangedEventArgs(nameof(CustomerID));
+        public static readonly PropertyChangedEventArgs DeviceId = new PropertyChangedEventArgs(nameof(DeviceId));
     }
 
     /// <summary>
