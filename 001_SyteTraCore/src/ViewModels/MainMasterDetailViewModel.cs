@@ -295,6 +295,9 @@ namespace SyteTra.Core.ViewModels
             // Two "AddLicense" subscriptions exist. This one carries a customer id as a string
             // argument; the MainMasterDetail one below has no argument. MessagingCenter keeps them
             // apart by their sender and argument types.
+            // A licence already on the phone is synced rather than added again.
+            CoreApp.ItemActions["LICENSESYNC"] = (nav, customerId) => { SyncLicense(customerId); return System.Threading.Tasks.Task.CompletedTask; };
+
             MessagingCenter.Subscribe<Object, String>(this, "AddLicense", (sender, args) =>
             {
                 Device.BeginInvokeOnMainThread(async () => {
@@ -463,7 +466,7 @@ namespace SyteTra.Core.ViewModels
                     // back to "Notification Received" when none was sent.
                     await UserDialogs.Instance.AlertAsync(finalMessage, finalTitle ?? "Notification Received", "OK");
 
-                    if (!string.IsNullOrWhiteSpace(finalAction) && CoreApp.ItemActions.ContainsKey(finalAction))
+                    if (!string.IsNullOrWhiteSpace(finalAction) && CoreApp.ItemActions.ContainsKey(finalAction.ToUpper()))
                     {
                         // The flag is raised only while the notification's action runs.
                         CoreApp.IsProcessingNotification = true;
