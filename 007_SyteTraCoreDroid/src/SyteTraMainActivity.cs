@@ -69,6 +69,7 @@ namespace SyteTra.Core.Droid
             MessagingCenter.Subscribe<GameCheckService>(this, "StopBackgroundGameCheckService", (sender) => _backgroundGameCheckRun = null);
 
             DependencyService.Get<IPlatformNotificationService>().Register();
+            Renderers.CustomMapRenderer.Attach();
 
             base.OnCreate(bundle);
         }
