@@ -843,7 +843,7 @@ namespace SyteTra.Core.Services
                     //get all backlog items
                     foreach (var item in Records)
                     {
-                        if (!item.Sent)
+                        if (!item.Sent && item.Data.CustomerId == customerId)
                         {
                             orderedResults.Add(item);
                         }

@@ -180,9 +180,9 @@ namespace SyteTra.Core.ViewModels
                 dynamic result = await _formsService.SendComplete(formsRecord);
                 if (result != null)
                 {
-                    // A null ErrorCode means success. -999 shows the not-sent warning, and any
+                    // ErrorCode 0 means success. -999 shows the not-sent warning, and any
                     // other code shows the failed warning.
-                    if (result.ErrorCode == null)
+                    if (result.ErrorCode == 0)
                     {
                         formsRecord.CompleteSentDate = DateTime.Now;
                         await _formsService.AddOrUpdate(formsRecord);
