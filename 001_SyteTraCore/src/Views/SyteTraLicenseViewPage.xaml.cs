@@ -123,7 +123,7 @@ namespace SyteTra.Core.Views
 
 		/// <summary>
 		/// Looks up the page's own resources first, then the application's, so a page-level key
-		/// overrides an app-wide one. Throws if neither has the key, and an InvalidCastException if
+		/// overrides an app-wide one (an app-wide OnPlatform value gives its value). Throws if neither has the key, and an InvalidCastException if
 		/// the stored value is not T.
 		/// </summary>
 		private T StaticResource<T>(string key)
@@ -135,7 +135,7 @@ namespace SyteTra.Core.Views
 			}
 			if (Application.Current != null && Application.Current.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
 			{
-				return (T)value;
+				return value is OnPlatform<T> onPlatform ? onPlatform : (T)value;
 			}
 			throw new KeyNotFoundException("StaticResource not found for key " + key);
 		}
@@ -506,7 +506,7 @@ namespace SyteTra.Core.Views
 
             if (Application.Current != null && Application.Current.Resources != null
                 && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
+                return value is OnPlatform<string> text ? (string)text : value;
 
             return null;
         }
