@@ -161,6 +161,9 @@ namespace StandIn
                     if (spinner.IsRunning)
                         Add(indent, "(busy)");
                     return;
+                case ZXing.Net.Mobile.Forms.ZXingBarcodeImageView code when !string.IsNullOrEmpty(code.BarcodeValue):
+                    Add(indent, "barcode: " + code.BarcodeValue);
+                    return;
                 case Image image:
                     if (image.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
                         AddImage(indent, image.Source, image, null);
