@@ -588,7 +588,7 @@ namespace SyteTra.Core.Services
 
             if (licenseToUpdate != null)
             {
-                licenseToUpdate.customerId = oldCidString;
+                licenseToUpdate.customerId = newCustomerId.ToString();
                 await SyncLicense(licenseToUpdate);
             }
         }

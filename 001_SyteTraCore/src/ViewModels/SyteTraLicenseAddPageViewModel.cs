@@ -245,9 +245,6 @@ namespace SyteTra.Core.ViewModels
 
         async Task<CustomerLicense> GetLicense(CustomerInfo customer)
         {
-            // This changes the caller's CustomerInfo. IsDuplicateCustomer runs before this, so the
-            // duplicate check compares against IsIndividual as it was passed in.
-            customer.IsIndividual = false;
             var licenseObject =  await _licenseService.GetCustomerLicense(customer);
             return licenseObject;
 
