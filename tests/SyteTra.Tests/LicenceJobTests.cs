@@ -203,6 +203,16 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void SyncWithoutAReplyIsNoSync()
+        {
+            using var run = Start();
+            Add(run, Jane, "Jane Sample Ind");
+            CoreApp.Container.Resolve<IConfigService>().Config.Urls["LICENSEDATAURL"] = AppRun.ServerUrl + "/mobile/v3/NOREPLY";
+            var licences = CoreApp.Container.Resolve<ILicenseService>();
+            Assert.Null(licences.SyncLicense(licences.GetExistingLicenses().Result[0]).Result);
+        }
+
+        [Fact]
         public void MergedCustomerTakesTheNewId()
         {
             using var run = Start();

@@ -434,9 +434,9 @@ namespace SyteTra.Core.Services
                 };
 
                 var customerLicenseData = await GetCustomerLicense(customerInfo);
-                // A response carrying an errorCode returns null and leaves the stored license
-                // untouched.
-                if(!string.IsNullOrEmpty(customerLicenseData.errorCode))
+                // No reply, or a response carrying an errorCode, returns null and leaves the stored
+                // license untouched.
+                if(customerLicenseData == null || !string.IsNullOrEmpty(customerLicenseData.errorCode))
                 {
                     return null;
                 }
