@@ -115,13 +115,15 @@ namespace SyteTra.Tests
         [Theory]
         [InlineData(null, null, "Purchase Now")]
         [InlineData(Jane, "Jane Sample Non-Ind", "Click Sync Profile to add a profile with a hard card")]
+        [InlineData("1960-02-29 Lapsed", null, "All licenses have expired for the following person:\n\nPat Lapsed")]
         [InlineData(Jane, "Jane Sample Ind", "CID: 100001 F DOB: 05/01/1988")]
         public void HardCardGateThenCards(string customer, string pick, string shown)
         {
             using var run = Start();
             if (customer != null)
                 Add(run, customer, pick);
-            Assert.Contains(shown, run.Do("tap icon_hard_card"));
+            Assert.Contains(shown, run.Do("tap icon_hard_card").Replace("\r", ""));
+            Assert.Equal(shown.StartsWith("CID"), run.Do("tap Cancel").Contains("== Hard Card"));
         }
 
         [Theory]
