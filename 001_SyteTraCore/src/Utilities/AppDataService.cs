@@ -408,6 +408,8 @@ namespace SyteTra.Core.Utilities
 
                     else
                         high = false;
+
+                    prediction = pred;
                 }
 
                 else

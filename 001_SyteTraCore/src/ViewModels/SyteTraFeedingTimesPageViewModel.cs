@@ -250,6 +250,7 @@ namespace SyteTra.Core.ViewModels
                 {
                     CurrentPosition = args;
                     CoreApp.UserLocation = string.Format("{0},{1}", args.Latitude, args.Longitude);
+                    await DrawNewListAsync();
                 }
             });
 

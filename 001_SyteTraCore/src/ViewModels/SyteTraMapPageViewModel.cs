@@ -326,6 +326,7 @@ namespace SyteTra.Core.ViewModels
                 // not been checked yet.
                 if (havePermission && _locationService.IsLocationEnabled)
                 {
+                    await locationModel.GetLocation();
                     // Only an empty or unset pin list is replaced by a single "My Location" pin.
                     // When the data file already supplied pins, no user pin is added here, and the
                     // map is revealed only by a LocationChanged message.
