@@ -61,7 +61,7 @@ namespace SyteTra.Core.Views
                 new Binding("PageBackgroundImage", converter: (IValueConverter)Application.Current.Resources["cvtImageSource"]));
             grid.Children.Add(backgroundImage);
 
-            var boldFont = (string)Application.Current.Resources["BoldFont"];
+            var boldFont = (string)(OnPlatform<string>)Application.Current.Resources["BoldFont"];
 
             // Trail stop details
             var details = new StackLayout
