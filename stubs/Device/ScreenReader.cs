@@ -274,9 +274,10 @@ namespace StandIn
 
         static string WebAddress(WebView web)
         {
-            // Web views of the app may carry their own address property.
-            if (web.GetType().GetProperty("Uri")?.GetValue(web) is string own && own.Length > 0)
-                return own;
+            // Web views of the app may carry their own address property (Uri, or a text Source).
+            foreach (var name in new[] { "Uri", "Source" })
+                if (web.GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly)?.GetValue(web) is string own && own.Length > 0)
+                    return own;
             switch (web.Source)
             {
                 case UrlWebViewSource url: return url.Url;
