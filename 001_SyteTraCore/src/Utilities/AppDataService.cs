@@ -127,7 +127,7 @@ namespace SyteTra.Core.Utilities
                 {
                     ex = new Exception("MakeSoluarWebRequest() - Failed API Call");
                     
-                    _logService.LogHigh("MakeSoluarWebRequest", ex.Message, new Dictionary<string, string>() { { "Data", jsonData.ToString() } }, ex);
+                    _logService.LogHigh("MakeSoluarWebRequest", ex.Message, new Dictionary<string, string>() { { "Data", "<null>" } }, ex);
                 }
 
                 Address address = (await CrossGeolocator.Current.GetAddressesForPositionAsync(new Plugin.Geolocator.Abstractions.Position(latitude, longitude), null)).FirstOrDefault();
