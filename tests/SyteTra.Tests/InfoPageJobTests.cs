@@ -36,6 +36,8 @@ namespace SyteTra.Tests
             return found;
         }
 
+        static Config Config() => ((SyteTra.Core.Interfaces.IConfigService)CoreApp.Container.Resolve(typeof(SyteTra.Core.Interfaces.IConfigService), null)).Config;
+
         static string HandedOutSince(int count) => string.Join("\n", Phone.HandedOut.Skip(count));
 
         [Fact]
@@ -47,6 +49,17 @@ namespace SyteTra.Tests
             Assert.Contains("== Today's Tides", tides);
             Assert.Contains("- Low | ", tides);
             Assert.Contains("- High | ", tides);
+        }
+
+        [Fact]
+        public void TideStationErrorMessageLeadsBack()
+        {
+            using var run = new AppRun("CyroRex");
+            Config().Urls["TIDESDATAURL"] = "http://127.0.0.1:9/?station={0}"; // nothing listens there
+            run.Do("tap Tides");
+            var error = run.Do("pin Sewells Point", "wait 10000");
+            Assert.Contains("\"Error\"", error);
+            Assert.Contains("== Tides", run.Do("tap OK"));
         }
 
         [Fact]
@@ -224,8 +237,7 @@ namespace SyteTra.Tests
         public void UnreachableSolunarServiceIsLoggedAndGivesNoDays()
         {
             using var run = new AppRun("CyroRex");
-            var urls = ((SyteTra.Core.Interfaces.IConfigService)CoreApp.Container.Resolve(typeof(SyteTra.Core.Interfaces.IConfigService), null)).Config.Urls;
-            urls["SOLUNARURL"] = "http://127.0.0.1:9/?"; // nothing listens there
+            Config().Urls["SOLUNARURL"] = "http://127.0.0.1:9/?"; // nothing listens there
             Assert.Empty(CoreApp.AppUtilities.GetFeedingTimes(37.5407, -77.4360).Result);
             Assert.Contains("Failed API Call", System.IO.File.ReadAllText(System.IO.Path.Combine(Phone.DataFolder, "appcenter.log")));
         }

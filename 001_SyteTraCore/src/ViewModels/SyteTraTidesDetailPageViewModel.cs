@@ -80,6 +80,7 @@ namespace SyteTra.Core.ViewModels
             _navigationService = navigationService;
             _dialogService = dialogService;
 			_logService = logService;
+            FullPageMessageButtonCommand = new DelegateCommand(async () => await _navigationService.GoBackAsync());
             _logService.Track(LOG_SOURCE, "Tides Detail Page", null);
         }
 
