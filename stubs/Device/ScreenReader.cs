@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 
@@ -276,7 +277,7 @@ namespace StandIn
         {
             // Web views of the app may carry their own address property (Uri, or a text Source).
             foreach (var name in new[] { "Uri", "Source" })
-                if (web.GetType().GetProperty(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly)?.GetValue(web) is string own && own.Length > 0)
+                if (web.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)?.GetValue(web) is string own && own.Length > 0)
                     return own;
             switch (web.Source)
             {

@@ -38,8 +38,6 @@ namespace SyteTra.Tests
 
         static Config Config() => ((SyteTra.Core.Interfaces.IConfigService)CoreApp.Container.Resolve(typeof(SyteTra.Core.Interfaces.IConfigService), null)).Config;
 
-        static string HandedOutSince(int count) => string.Join("\n", Phone.HandedOut.Skip(count));
-
         [Fact]
         public void TideStationShowsTodaysHighsAndLows()
         {
@@ -95,33 +93,19 @@ namespace SyteTra.Tests
         }
 
         [Fact]
-        public void BoatRampPinShowsDetailsAndHandsOutDirections()
+        public void BoatRampMapCoversItsPinsAndAPinLeadsToDirections()
         {
             using var run = new AppRun("CyroRex");
-            var map = run.Do("tap Boat Ramps");
-            Assert.Contains("map at (37.24626, -76.30854)", map);
-            Assert.Equal(MapType.Satellite, AfterTap(run, "tap Satellite"));
-            var details = run.Do("pin Gloucester Point");
-            Assert.Contains("- Launch Lanes | 2", details);
+            Assert.Contains("map at (37.24626, -76.30854)", run.Do("tap Boat Ramps", "wait 600"));
+            var map = Shown<Map>(Application.Current.MainPage);
+            // Five ramps 0.70 degrees of latitude and 1.59 of longitude apart: a diagonal near 100 miles.
+            Assert.InRange(map.VisibleRegion.Radius.Miles, 45, 55);
+            run.Do("tap Satellite");
+            Assert.Equal(MapType.Satellite, map.MapType);
+            Assert.Contains("- Launch Lanes | 2", run.Do("pin Gloucester Point"));
             var count = Phone.HandedOut.Count;
             run.Do("tap Get Directions");
-            Assert.Contains("maps.google.com/maps?q=37.2466", HandedOutSince(count));
-        }
-
-        static MapType AfterTap(AppRun run, string command)
-        {
-            run.Do(command);
-            return Shown<Map>(Application.Current.MainPage).MapType;
-        }
-
-        [Fact]
-        public void BoatRampMapCoversAllPins()
-        {
-            using var run = new AppRun("CyroRex");
-            run.Do("tap Boat Ramps", "wait 600");
-            // Five ramps 0.70 degrees of latitude and 1.59 of longitude apart: a diagonal near 100 miles.
-            var radius = Shown<Map>(Application.Current.MainPage).VisibleRegion.Radius.Miles;
-            Assert.InRange(radius, 45, 55);
+            Assert.Contains("maps.google.com/maps?q=37.2466", Phone.HandedOut.Skip(count).Single());
         }
 
         [Fact]
