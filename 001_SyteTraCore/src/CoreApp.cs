@@ -227,7 +227,7 @@ namespace SyteTra.Core
         }
 
 
-        private static void PublishNotificationEvent(IDictionary<string, object> data)
+        internal static void PublishNotificationEvent(IDictionary<string, object> data)
         {
             foreach (var value in data)
             {

@@ -111,10 +111,12 @@ namespace SyteTra.Core
         }
 
         /// <summary>
-        /// Prism calls this after registration. Startup navigation begins here.
+        /// Prism calls this after registration. Startup navigation begins here, once the app's
+        /// constructor has run (it sets NotificatonData).
         /// </summary>
         protected override async void OnInitialized()
 		{
+            await Task.Yield();
             await LaunchApp();
 		}
 

@@ -5,6 +5,7 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;
+using Plugin.PushNotification;
 using SyteTra.Core.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -69,6 +70,7 @@ namespace SyteTra.Core.Droid
             MessagingCenter.Subscribe<GameCheckService>(this, "StopBackgroundGameCheckService", (sender) => _backgroundGameCheckRun = null);
 
             DependencyService.Get<IPlatformNotificationService>().Register();
+            PushNotificationManager.Initialize(this, new PushHandlerService(), false);
 
             base.OnCreate(bundle);
         }

@@ -228,6 +228,10 @@ namespace StandIn
                     var point = Numbers(rest);
                     Phone.TapMap(point[0], point[1]);
                     return null;
+                case "push":
+                    // push {"body":"...","action":"ADDLICENSE","customer":"1234"}: the user opens a push notification
+                    Plugin.PushNotification.PushNotificationManager.Open(System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(rest).ToDictionary(kv => kv.Key, kv => (object)kv.Value));
+                    return null;
                 case "pin":
                     var pin = Find(Read().Targets.Where(t => t.Kind == "pin"), rest);
                     if (pin == null)
@@ -235,7 +239,7 @@ namespace StandIn
                     pin.Touch();
                     return null;
                 default:
-                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, wait, quit)";
+                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, push, wait, quit)";
             }
         }
 

@@ -52,7 +52,7 @@ namespace Xamarin.Forms.Platform.Android
             application.ModalPushed += (sender, e) => UpdateShownPages();
             application.ModalPopped += (sender, e) => UpdateShownPages();
             application.PropertyChanged += OnPageChanged;
-            application.SendStart();
+            Device.BeginInvokeOnMainThread(application.SendStart); // Android starts the activity after OnCreate
             UpdateShownPages();
         }
 
@@ -75,6 +75,8 @@ namespace Xamarin.Forms.Platform.Android
 
         void OnPageChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (sender == _application && e.PropertyName == "MainPage")
+                Attach(_application.MainPage);
             if (e.PropertyName == "MainPage" || e.PropertyName == "CurrentPage" || e.PropertyName == "Detail")
                 UpdateShownPages();
         }

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace SyteTra.Core.Services
 {
 	/// <summary>
-	/// Every callback is left empty, so received, opened and failed notifications are all ignored.
+	/// An opened notification is handed to NotificationReceivedEvent; received and failed ones are ignored.
 	/// </summary>
 	public class PushHandlerService : IPushNotificationHandler
 	{
@@ -20,7 +20,7 @@ namespace SyteTra.Core.Services
 
         public void OnOpened(NotificationResponse response)
         {
-            
+            CoreApp.PublishNotificationEvent(response.Data);
         }
 
         public void OnReceived(IDictionary<string, object> parameters)

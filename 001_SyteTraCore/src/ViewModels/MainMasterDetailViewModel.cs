@@ -525,7 +525,7 @@ namespace SyteTra.Core.ViewModels
         /// </summary>
         private void SetupPage()
         {
-            DrawerLogoImage = "TalteDor.Resources.icon";
+            DrawerLogoImage = _configService.Config.DrawerLogoImage;
 
             DrawerMenuList = new ObservableCollection<DrawerMenuItem>(_configService.Config.DrawerMenuData);
         }
@@ -572,7 +572,7 @@ namespace SyteTra.Core.ViewModels
                 {
                     
                     UserDialogs.Instance.ShowLoading("Downloading Production Config");
-                    var config = await _configService.GetConfigUpdate(false);
+                    var config = await _configService.GetConfigUpdate(false, true);
                     if (config != null)
                     {
                         _configService.UpdateConfiguration(config);
@@ -618,7 +618,7 @@ namespace SyteTra.Core.ViewModels
             {
 
                 UserDialogs.Instance.ShowLoading("Downloading Test Config");
-                var config = await _configService.GetConfigUpdate(true);
+                var config = await _configService.GetConfigUpdate(true, true);
                 if (config != null)
                 {
                     _configService.UpdateConfiguration(config);
@@ -658,7 +658,7 @@ namespace SyteTra.Core.ViewModels
              // The two are written together when the mode changes.
              bool testMode = CrossSettings.Current.GetValueOrDefault("TestMode", false);
 
-            var config = await _configService.GetConfigUpdate(testMode);
+            var config = await _configService.GetConfigUpdate(testMode, true);
             if (config != null)
             {
                 _configService.UpdateConfiguration(config);
