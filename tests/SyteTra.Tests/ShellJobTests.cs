@@ -161,6 +161,20 @@ namespace SyteTra.Tests
             Assert.Contains("\"ReminderRegistered\":true", licences);
         }
 
+        [Fact]
+        public void AFormSavedOfflineIsSentWhenThePhoneComesBackOnline()
+        {
+            using var run = AtHome();
+            run.Do("push {\"body\":\"Add\",\"action\":\"ADDLICENSE\",\"customer\":\"100001\"}", "tap OK", "tap Save", "tap No", "tap Okay", "tap No", "drawer", "select Home");
+            run.Do("offline", "tap Hunt Check-In", "tap Continue", "tap Continue", "pick 1 Jane", "type 1 Jane", "type 2 2", "type 3 12", "type 4 30", "type 5 2026",
+                "pick 2 Deer", "pick 3 Accomack", "pick 4 No");
+            Assert.Contains("will be sent when you are back online", run.Do("tap Save and Submit"));
+            var forms = Path.Combine(PhoneState.Phone.DataFolder, "forms.json");
+            Assert.Contains("\"Sent\":false", File.ReadAllText(forms));
+            run.Do("tap OK", "online");
+            Assert.Contains("\"Sent\":true", File.ReadAllText(forms));
+        }
+
         [Theory]
         [InlineData("{\"title\":\"T\",\"action\":\"ADDLICENSE\",\"customer\":\"100001\"}", null)]
         [InlineData("{\"body\":\"plain\",\"action\":\"NOSUCH\"}", "dialog: Notification Received - plain")]
