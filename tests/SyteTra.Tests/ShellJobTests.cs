@@ -61,6 +61,13 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void HunterReportsTileNeedsAConnection()
+        {
+            using var run = AtHome("CyroRex");
+            Assert.Contains("This feature is not available offline", run.Do("offline", "tap Hunter Reports"));
+        }
+
+        [Fact]
         public void DrawerItemsReplaceTheDetailAndHomeGoesToTheFirstTab()
         {
             using var run = AtHome();
