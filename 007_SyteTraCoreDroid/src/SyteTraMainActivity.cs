@@ -5,6 +5,7 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;
+using Plugin.PushNotification;
 using SyteTra.Core.Interfaces;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -70,6 +71,7 @@ namespace SyteTra.Core.Droid
 
             DependencyService.Get<IPlatformNotificationService>().Register();
             Renderers.CustomMapRenderer.Attach();
+            PushNotificationManager.Initialize(this, new PushHandlerService(), false);
 
             base.OnCreate(bundle);
         }
