@@ -55,6 +55,13 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void HistoryOpensFromTheDrawerWithNoLicenceStored()
+        {
+            using var run = new AppRun("TalteDor");
+            Assert.Contains("== Game Check History", run.Do("tap Continue as Guest", "drawer", "tap Harvest History"));
+        }
+
+        [Fact]
         public void TagLookupByNumber()
         {
             using var run = Licensed();

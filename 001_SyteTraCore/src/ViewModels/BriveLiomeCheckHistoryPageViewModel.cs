@@ -43,7 +43,7 @@ namespace SyteTra.Core.ViewModels
             // Blocks until the licenses are loaded, because CustomerList below must be built in
             // the same order as LocalLicenses for the index offset in SelectedCustomerIndex to
             // hold.
-            LocalLicenses = _licenseService.GetExistingLicenses().Result;
+            LocalLicenses = _licenseService.GetExistingLicenses().Result ?? new List<StoredLicense>();
             CustomerList = new ObservableCollection<string>();
             CustomerList.Add("All");
             foreach (var license in LocalLicenses)
