@@ -13,7 +13,7 @@ namespace StandIn
     /// <summary>Something on screen the user can touch.</summary>
     internal sealed class Target
     {
-        public string Kind;      // tap, entry, picker, row, pin, tab
+        public string Kind;      // tap, entry, picker, row, pin, tab, web
         public string Text;      // what the user sees of it
         public int Number;       // entries and pickers are numbered
         public Element Element;
@@ -182,7 +182,7 @@ namespace StandIn
                             new Target { Kind = "pin", Text = pin.Label, Touch = pin.SendTap });
                     return;
                 case WebView web:
-                    Add(indent, "web: " + WebAddress(web));
+                    Add(indent, "web: " + WebAddress(web), new Target { Kind = "web", Element = web });
                     return;
             }
 

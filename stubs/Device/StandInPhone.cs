@@ -1,5 +1,6 @@
 // Stand-in for the Android phone: starts an app's activity on its main thread as Android does, shows the screen
-// as text and carries out what the user does (tap, type, pick, select, back, drawer, dialogs, network, GPS, camera).
+// as text and carries out what the user does (tap, type, pick, select, back, drawer, dialogs, network, GPS, camera,
+// links in a web page, the app put to sleep and resumed).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -180,7 +181,7 @@ namespace StandIn
         string Execute(string verb, string rest)
         {
             // An open dialog takes every touch: a tap answers it, anything else on screen waits.
-            if (OpenDialog != null && (verb == "tap" || verb == "type" || verb == "pick" || verb == "select" || verb == "drawer" || verb == "pin"))
+            if (OpenDialog != null && (verb == "tap" || verb == "type" || verb == "pick" || verb == "select" || verb == "drawer" || verb == "pin" || verb == "link"))
                 return verb == "tap" ? Answer(rest) : "a dialog is open: answer it first";
 
             switch (verb)
@@ -232,6 +233,18 @@ namespace StandIn
                     // push {"body":"...","action":"ADDLICENSE","customer":"1234"}: the user opens a push notification
                     Plugin.PushNotification.PushNotificationManager.Open(System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(rest).ToDictionary(kv => kv.Key, kv => (object)kv.Value));
                     return null;
+                case "link":
+                    var web = Read().Targets.FirstOrDefault(t => t.Kind == "web");
+                    if (web == null)
+                        return "no web page here";
+                    Xamarin.Forms.Platform.Android.WebViewEngine.Link((WebView)web.Element, rest);
+                    return null;
+                case "sleep":
+                    Application.Current.SendSleep(); // the activity is paused (home button, screen off)
+                    return null;
+                case "resume":
+                    Application.Current.SendResume(); // the activity comes back
+                    return null;
                 case "pin":
                     var pin = Find(Read().Targets.Where(t => t.Kind == "pin"), rest);
                     if (pin == null)
@@ -239,7 +252,7 @@ namespace StandIn
                     pin.Touch();
                     return null;
                 default:
-                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, push, wait, quit)";
+                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, push, link, sleep, resume, wait, quit)";
             }
         }
 

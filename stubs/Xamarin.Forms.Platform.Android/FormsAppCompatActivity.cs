@@ -56,7 +56,7 @@ namespace Xamarin.Forms.Platform.Android
             UpdateShownPages();
         }
 
-        /// <summary>Pages get their native side: from then on their alerts are sent and their page changes followed.</summary>
+        /// <summary>Pages get their native side: from then on their alerts are sent and their page changes followed; web views get a web engine.</summary>
         void Attach(Element root)
         {
             root.DescendantAdded += (sender, e) => Enable(e.Element);
@@ -67,6 +67,8 @@ namespace Xamarin.Forms.Platform.Android
 
         void Enable(Element element)
         {
+            if (element is WebView web)
+                WebViewEngine.Attach(web);
             if (!(element is Page page) || page.IsPlatformEnabled)
                 return;
             page.IsPlatformEnabled = true;

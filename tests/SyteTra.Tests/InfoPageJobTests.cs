@@ -142,6 +142,24 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void WebBarGoesBackForwardAndRefreshesTheWebPage()
+        {
+            using var run = TalteDorGuest();
+            run.Do("tap Hunting Info", "select Hunting Regulations", "wait 300");
+            var web = Shown<CustomWebView>(Application.Current.MainPage);
+            Assert.Contains("web: " + Url("FISHING_REGULATIONS"), run.Do("link /FISHING_REGULATIONS", "tap >"));
+            Assert.False(web.CanGoForward);
+            Assert.Contains("web: " + Url("HUNTING_REGULATIONS"), run.Do("tap <", "tap <"));
+            Assert.False(web.CanGoBack);
+            Assert.Contains("web: " + Url("FISHING_REGULATIONS"), run.Do("tap >"));
+            var loads = new List<WebNavigationEvent>();
+            web.Navigated += (sender, e) => loads.Add(e.NavigationEvent);
+            Shown<SyteTraWebPageViewModel>(Application.Current.MainPage).BrowserRefreshCommand.Execute(null); // the bar's refresh is hidden
+            Assert.Contains("web: " + Url("FISHING_REGULATIONS"), run.Do("wait 100"));
+            Assert.Equal(new[] { WebNavigationEvent.Refresh }, loads);
+        }
+
+        [Fact]
         public void SocialMediaButtonsOpenAppLinksAndMail()
         {
             using var run = new AppRun("CyroRex");

@@ -168,8 +168,10 @@ namespace SyteTra.Tests
             Assert.Contains("\"ReminderRegistered\":true", licences);
         }
 
-        [Fact]
-        public void AFormSavedOfflineIsSentWhenThePhoneComesBackOnline()
+        [Theory]
+        [InlineData("online")]
+        [InlineData("sleep,online,resume")]
+        public void AFormSavedOfflineIsSentWhenThePhoneComesBackOnline(string steps)
         {
             using var run = AtHome();
             run.Do("push {\"body\":\"Add\",\"action\":\"ADDLICENSE\",\"customer\":\"100001\"}", "tap OK", "tap Save", "tap No", "tap Okay", "tap No", "drawer", "select Home");
@@ -178,7 +180,7 @@ namespace SyteTra.Tests
             Assert.Contains("will be sent when you are back online", run.Do("tap Save and Submit"));
             var forms = Path.Combine(PhoneState.Phone.DataFolder, "forms.json");
             Assert.Contains("\"Sent\":false", File.ReadAllText(forms));
-            run.Do("tap OK", "online");
+            run.Do(("tap OK," + steps).Split(','));
             Assert.Contains("\"Sent\":true", File.ReadAllText(forms));
         }
 
