@@ -62,15 +62,19 @@ namespace Xamarin.Forms.Platform.Android
             return !args.Cancel;
         }
 
-        /// <summary>The page at the index is shown: the view's Source follows it and back/forward are updated.</summary>
+        /// <summary>The page at the index is shown: the view's Source follows it (when the app did not set it) and back/forward are updated.</summary>
         void Show(int index, WebNavigationEvent how)
         {
             _current = index;
-            var source = new UrlWebViewSource { Url = _history[index] };
+            var source = _view.Source as UrlWebViewSource;
+            if (source?.Url != _history[index])
+            {
+                source = new UrlWebViewSource { Url = _history[index] };
+                _showing = true;
+                ((IElementController)_view).SetValueFromRenderer(WebView.SourceProperty, source);
+                _showing = false;
+            }
             var controller = (IWebViewController)_view;
-            _showing = true;
-            ((IElementController)_view).SetValueFromRenderer(WebView.SourceProperty, source);
-            _showing = false;
             controller.CanGoBack = _current > 0;
             controller.CanGoForward = _current < _history.Count - 1;
             controller.SendNavigated(new WebNavigatedEventArgs(how, source, source.Url, WebNavigationResult.Success));
