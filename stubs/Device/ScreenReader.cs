@@ -13,7 +13,7 @@ namespace StandIn
     /// <summary>Something on screen the user can touch.</summary>
     internal sealed class Target
     {
-        public string Kind;      // tap, entry, picker, row, pin, tab, web
+        public string Kind;      // tap, entry, picker, row, pin, tab, web, pull
         public string Text;      // what the user sees of it
         public int Number;       // entries and pickers are numbered
         public Element Element;
@@ -205,7 +205,8 @@ namespace StandIn
             var controller = (IListViewController)list;
             if (controller.HeaderElement != null)
                 Walk(controller.HeaderElement, indent);
-            Add(indent, "list:");
+            Add(indent, list.IsPullToRefreshEnabled ? "list (pull to refresh):" : "list:",
+                list.IsPullToRefreshEnabled ? new Target { Kind = "pull", Element = list, Touch = controller.SendRefreshing } : null);
             var cells = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
             var index = 0;
             foreach (var item in list.ItemsSource ?? Enumerable.Empty<object>())

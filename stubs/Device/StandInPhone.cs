@@ -1,5 +1,5 @@
 // Stand-in for the Android phone: starts an app's activity on its main thread as Android does, shows the screen
-// as text and carries out what the user does (tap, type, pick, select, back, drawer, dialogs, network, GPS, camera,
+// as text and carries out what the user does (tap, type, pick, select, back, drawer, pull, dialogs, network, GPS, camera,
 // links in a web page, the app put to sleep and resumed).
 using System;
 using System.Collections.Generic;
@@ -181,7 +181,7 @@ namespace StandIn
         string Execute(string verb, string rest)
         {
             // An open dialog takes every touch: a tap answers it, anything else on screen waits.
-            if (OpenDialog != null && (verb == "tap" || verb == "type" || verb == "pick" || verb == "select" || verb == "drawer" || verb == "pin" || verb == "link"))
+            if (OpenDialog != null && (verb == "tap" || verb == "type" || verb == "pick" || verb == "select" || verb == "drawer" || verb == "pin" || verb == "link" || verb == "pull"))
                 return verb == "tap" ? Answer(rest) : "a dialog is open: answer it first";
 
             switch (verb)
@@ -203,6 +203,13 @@ namespace StandIn
                     if (open != null)
                         return Answer(open.Buttons.LastOrDefault());
                     _activity.OnBackPressed();
+                    return null;
+                case "pull":
+                    // The user pulls the list down (the drawer's first when it is open): the list refreshes.
+                    var list = Read().Targets.FirstOrDefault(t => t.Kind == "pull");
+                    if (list == null)
+                        return "no list to pull here";
+                    list.Touch();
                     return null;
                 case "drawer":
                     var drawer = ScreenReader.ShownPages(Application.Current).OfType<MasterDetailPage>().FirstOrDefault();
@@ -252,7 +259,7 @@ namespace StandIn
                     pin.Touch();
                     return null;
                 default:
-                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, push, link, sleep, resume, wait, quit)";
+                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, pull, push, link, sleep, resume, wait, quit)";
             }
         }
 

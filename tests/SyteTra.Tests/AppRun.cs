@@ -7,11 +7,12 @@ namespace SyteTra.Tests
 {
     /// <summary>
     /// Starts an app on the stand-in phone with a clean data folder, against the local server
-    /// (started once for the run and reseeded for each app start).
+    /// (started once for the run and reseeded for each app start; a test may stop it).
     /// </summary>
     public sealed class AppRun : IDisposable
     {
-        private static readonly Lazy<Servers.RunningServer> Server = new Lazy<Servers.RunningServer>(() => Servers.LocalServer.Start());
+        private static Servers.RunningServer _server;
+        private static Servers.RunningServer Server => _server ??= Servers.LocalServer.Start();
         private static readonly HttpClient Http = new HttpClient();
 
         public StandInPhone Phone { get; } = new StandInPhone();
@@ -19,7 +20,7 @@ namespace SyteTra.Tests
 
         public AppRun(string app, bool online = true)
         {
-            var url = Server.Value.Url;
+            var url = Server.Url;
             Http.PostAsync(url + "/admin/reset", null).Result.EnsureSuccessStatusCode();
             var folder = Path.Combine(Path.GetTempPath(), "sytetra-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -37,7 +38,14 @@ namespace SyteTra.Tests
             return Screen;
         }
 
-        public static string ServerUrl => Server.Value.Url;
+        public static string ServerUrl => Server.Url;
+
+        /// <summary>The server goes away (as when unreachable); the next use starts it again, seeded anew.</summary>
+        public static void StopServer()
+        {
+            _server?.Stop();
+            _server = null;
+        }
 
         public static void PostToServer(string path, string json) =>
             Http.PostAsync(ServerUrl + path, new StringContent(json ?? "")).Result.EnsureSuccessStatusCode();

@@ -97,6 +97,39 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void APullOnTheDrawerListBringsTheServedConfigAtOnce()
+        {
+            using var run = AtHome();
+            ServeChangedConfig("TalteDor", "Report a Violation", "Report a Poacher");
+            Assert.Contains("\"Report a Poacher\"", run.Do("drawer", "pull"));
+        }
+
+        [Fact]
+        public void AHomeVisitWithTheServerUnreachableLeavesTheHourlyCheckToTryAgain()
+        {
+            using var run = AtHome();
+            var old = DateTime.UtcNow.AddHours(-2);
+            Plugin.Settings.CrossSettings.Current.AddOrUpdateValue("LastConfigCheck", old);
+            AppRun.StopServer();
+            run.Do("drawer", "select Home");
+            Assert.Equal(old, Plugin.Settings.CrossSettings.Current.GetValueOrDefault("LastConfigCheck", DateTime.MinValue));
+            ServeChangedConfig("TalteDor", "Report a Violation", "Report a Poacher");
+            Assert.Contains("\"Report a Poacher\"", run.Do("drawer", "select Home"));
+        }
+
+        [Fact]
+        public void TheWelcomePagesSecretCodeBringsTheTestConfig()
+        {
+            using var run = new AppRun("TalteDor");
+            ServeChangedConfig("TalteDor", "Report a Violation", "Test Tile", "Test");
+            run.Do(NineTaps);
+            run.Do("type Secret Code " + CodeOfTheDay, "tap GO");
+            var screen = run.Do("tap Continue as Guest");
+            Assert.Contains("** TEST MODE **", screen);
+            Assert.Contains("\"Test Tile\"", screen);
+        }
+
+        [Fact]
         public void NineTapsAndTheCodeOfTheDaySwitchToTestModeAndNineMoreBack()
         {
             using var run = AtHome();

@@ -10,6 +10,7 @@ namespace SyteTra.Tests
         {
             using var run = new AppRun("TalteDor");
             Assert.Contains("== Welcome", run.Screen);
+            Assert.Contains("\"Sync your licenses to carry them on this phone, or continue as a guest.\"", run.Screen);
             var home = run.Do("tap Continue as Guest");
             Assert.Contains("== TalteDor", home);
             Assert.Contains("\"Report a Harvest\"", home);

@@ -175,13 +175,14 @@ namespace SyteTra.Core.Services
                 // Published last, so subscribers see the updated CoreApp.Config and saved file.
                 _eventAggregator.GetEvent<RefreshConfigEvent>()
                             .Publish();
+
+                //This should only be set when we successfully load a config from the service
+                CrossSettings.Current.AddOrUpdateValue("LastConfigCheck", DateTime.UtcNow);
             }
 
-            //This should only be set when we successfully load a config from the service
-            CrossSettings.Current.AddOrUpdateValue("LastConfigCheck", DateTime.UtcNow);
             // Together with the stored time above, clearing FirstLoad makes later calls honour the
-            // hourly gate. Both happen after any connected attempt, including one that returned
-            // null.
+            // hourly gate. An attempt that returned null leaves the stored time, so the next call
+            // tries again.
             CoreApp.FirstLoad = false;
         }
 
@@ -261,6 +262,8 @@ namespace SyteTra.Core.Services
                 Config.TestAPIAccessibility = config.TestAPIAccessibility;
                 Config.GuestCid = config.GuestCid;
                 Config.HardCardCustomerLabel = config.HardCardCustomerLabel;
+                Config.CustomerLabel = config.CustomerLabel;
+                Config.EbirdAuthString = config.EbirdAuthString;
                 Config.UseBiometrics = config.UseBiometrics;
                 Config.ShowHardCardDob = config.ShowHardCardDob;
             }

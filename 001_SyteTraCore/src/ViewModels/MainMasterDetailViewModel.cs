@@ -786,7 +786,7 @@ namespace SyteTra.Core.ViewModels
 
             if (Plugin.Connectivity.CrossConnectivity.Current.IsConnected)
             {
-                var config = await _configService.GetConfigUpdate(_configService.TestMode);
+                var config = await _configService.GetConfigUpdate(_configService.TestMode, true);
                 if (config != null)
                 {
                     result = true;

@@ -207,6 +207,18 @@ namespace SyteTra.Core.ViewModels
                 _eventAggregator?.GetEvent<NotificationReceivedEvent>().Publish(parameters["notification"]);
             }
 
+            // The welcome page's secret code has switched the mode: fetch that mode's config now.
+            if (parameters != null && parameters.ContainsKey("ModeCanged") && (string)parameters["ModeCanged"] == "true")
+            {
+                var config = await _configService.GetConfigUpdate(_configService.TestMode, true);
+                if (config != null)
+                {
+                    _configService.UpdateConfiguration(config);
+                    DependencyService.Get<IFileService>().SaveFile(CoreApp.AppName + ".json", JsonConvert.SerializeObject(config));
+                }
+                _eventAggregator.GetEvent<RefreshConfigEvent>().Publish();
+            }
+
             // Check for updated config
             await _configService.CheckForUpdatedConfig();
             await _notificationService.RegisterDeviceForPastLicenseSyncs();
