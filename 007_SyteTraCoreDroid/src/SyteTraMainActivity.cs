@@ -1,4 +1,5 @@
 using System;
+using Android.Content;
 using Android.OS;
 using SyteTra.Core.Services;
 using Microsoft.AppCenter;
@@ -74,6 +75,33 @@ namespace SyteTra.Core.Droid
             PushNotificationManager.Initialize(this, new PushHandlerService(), false);
 
             base.OnCreate(bundle);
+
+            // The app is created and loaded after this returns; the link is handed to it then.
+            Device.BeginInvokeOnMainThread(() => OpenLink(Intent));
+        }
+
+        /// <summary>
+        /// The activity is singleInstance: a link opened while it runs comes here.
+        /// </summary>
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            Intent = intent;
+            OpenLink(intent);
+        }
+
+        /// <summary>
+        /// A link that opens the app (the app's scheme, declared in its manifest) adds a licence: "cid" is the
+        /// customer id, "oid" an order id that the core turns into one.
+        /// </summary>
+        private void OpenLink(Intent intent)
+        {
+            var cid = intent?.Data?.GetQueryParameter("cid");
+            var oid = intent?.Data?.GetQueryParameter("oid");
+            if (!string.IsNullOrEmpty(cid))
+                MessagingCenter.Send<object, string>(this, "AddLicense", cid);
+            else if (!string.IsNullOrEmpty(oid))
+                MessagingCenter.Send<object, string>(this, "AddLicenseOid", oid);
         }
 
         /// <summary>

@@ -148,6 +148,11 @@ namespace StandIn
                     Add(indent, "picker#" + number + " <date>: " + datePicker.Date.ToString("yyyy-MM-dd"),
                         new Target { Kind = "picker", Text = "date", Number = number, Element = datePicker });
                     return;
+                case TimePicker timePicker:
+                    number = Next("picker");
+                    Add(indent, "picker#" + number + " <time>: " + DateTime.Today.Add(timePicker.Time).ToString("hh:mm tt", System.Globalization.CultureInfo.InvariantCulture),
+                        new Target { Kind = "picker", Text = "time", Number = number, Element = timePicker });
+                    return;
                 case Switch toggle:
                     number = Next("switch");
                     Add(indent, "switch#" + number + ": " + (toggle.IsToggled ? "on" : "off"),

@@ -27,6 +27,7 @@ namespace StandIn
         readonly List<string> _crashes = new List<string>();
         UiThread _ui;
         Activity _activity;
+        string _app;
         int _handedOutShown;
 
         sealed class Dialog
@@ -38,10 +39,11 @@ namespace StandIn
             public Action<string> Answer;
         }
 
-        /// <summary>Starts the app (TalteDor or CyroRex): its activity is created and OnCreate called on the main thread.</summary>
+        /// <summary>Starts the app (TalteDor or CyroRex): the activity its manifest names as launcher is created and OnCreate called on the main thread.</summary>
         public string Start(string app)
         {
             HttpWatch.Start();
+            _app = app;
             _ui = new UiThread();
             _ui.Crashed += e => { lock (_crashes) _crashes.Add(e.GetType().Name + ": " + e.Message); };
             _handedOutShown = Phone.HandedOut.Count;
@@ -50,8 +52,8 @@ namespace StandIn
                 _ui.Invoke(() =>
                 {
                     ListenForDialogs();
-                    var type = System.Type.GetType(app + ".Droid.MainActivity, " + app + ".Droid", true);
-                    _activity = (Activity)Activator.CreateInstance(type);
+                    _activity = (Activity)Activator.CreateInstance(Manifest.Activity(app, Manifest.Launcher(app)));
+                    _activity.Intent = new Android.Content.Intent(Android.Content.Intent.ActionMain);
                     typeof(Activity).GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic)
                         .Invoke(_activity, new object[] { null });
                     return true;
@@ -246,6 +248,15 @@ namespace StandIn
                         return "no web page here";
                     Xamarin.Forms.Platform.Android.WebViewEngine.Link((WebView)web.Element, rest);
                     return null;
+                case "open":
+                    // A link opened from outside the app (a browser, a mail): the activity whose manifest takes the link's
+                    // scheme gets it; the running singleInstance activity through OnNewIntent.
+                    var link = Android.Net.Uri.Parse(rest);
+                    if (Manifest.Activity(_app, Manifest.Viewer(_app, link.Scheme)) != _activity.GetType())
+                        return "no activity of the app opens " + link.Scheme + " links";
+                    typeof(Activity).GetMethod("OnNewIntent", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(_activity, new object[] { new Android.Content.Intent(Android.Content.Intent.ActionView, link) });
+                    return null;
                 case "sleep":
                     Application.Current.SendSleep(); // the activity is paused (home button, screen off)
                     return null;
@@ -259,7 +270,7 @@ namespace StandIn
                     pin.Touch();
                     return null;
                 default:
-                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, pull, push, link, sleep, resume, wait, quit)";
+                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, pull, push, link, open, sleep, resume, wait, quit)";
             }
         }
 
@@ -327,7 +338,11 @@ namespace StandIn
             var (entry, text) = Choose(entries, rest);
             if (entry == null)
                 return "no entry for \"" + rest + "\"";
-            ((InputView)entry.Element).Text = text;
+            // As a keyboard does: the text is cleared, then entered one key at a time, each a text change.
+            var input = (InputView)entry.Element;
+            input.Text = "";
+            foreach (var key in text)
+                input.Text += key;
             return null;
         }
 
@@ -341,6 +356,11 @@ namespace StandIn
             if (target.Element is DatePicker datePicker)
             {
                 datePicker.Date = DateTime.Parse(item, CultureInfo.InvariantCulture);
+                return null;
+            }
+            if (target.Element is TimePicker timePicker)
+            {
+                timePicker.Time = DateTime.Parse(item, CultureInfo.InvariantCulture).TimeOfDay;
                 return null;
             }
             var picker = (Picker)target.Element;
@@ -386,6 +406,8 @@ namespace StandIn
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
+            // The phone is switched off: no message subscriber of this app run lives on into the next start.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             _ui?.Dispose();
         }
     }

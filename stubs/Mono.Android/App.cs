@@ -1,5 +1,6 @@
-// Stand-in for Android.App (Mono.Android): the activity base class and the [Activity] manifest attribute.
+// Stand-in for Android.App (Mono.Android): the activity base class (with its intent) and the [Activity] manifest attribute.
 using System;
+using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Views;
@@ -17,7 +18,15 @@ namespace Android.App
         /// <summary>True once the activity has closed (back pressed on its first screen).</summary>
         public bool IsFinishing { get; private set; }
 
+        /// <summary>The intent that started the activity (or the last one handed to OnNewIntent, once the activity sets it).</summary>
+        public Intent Intent { get; set; }
+
         protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        /// <summary>A running singleInstance activity gets the next intent for it here instead of a new activity.</summary>
+        protected virtual void OnNewIntent(Intent intent)
         {
         }
 

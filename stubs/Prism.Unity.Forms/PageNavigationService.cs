@@ -44,6 +44,8 @@ namespace Prism.Navigation
 
                 pages.Add(_container.Resolve(typeof(object), parts[0]) as Page
                     ?? throw new InvalidOperationException("No page is registered for navigation as " + parts[0]));
+                if (pages[pages.Count - 1] is NavigationPage navigationPage)
+                    navigationPage.Popped += (sender, e) => HandleSystemGoBack(e.Page);
                 pageParameters.Add(segmentParameters);
             }
             if (pages.Count == 0) return;
@@ -79,8 +81,13 @@ namespace Prism.Navigation
 
             if (absolute)
             {
-                while (application.MainPage?.Navigation.ModalStack.Count > 0)
-                    await application.MainPage.Navigation.PopModalAsync(false);
+                _popping = true;
+                try
+                {
+                    while (application.MainPage?.Navigation.ModalStack.Count > 0)
+                        await application.MainPage.Navigation.PopModalAsync(false);
+                }
+                finally { _popping = false; }
                 application.MainPage = pages[0];
             }
             else if (modal)
@@ -106,20 +113,37 @@ namespace Prism.Navigation
 
             var main = Application.Current.MainPage;
             Page left;
-            if (main.Navigation.ModalStack.Count > 0 && useModalNavigation != false)
+            _popping = true;
+            try
             {
-                left = await main.Navigation.PopModalAsync(animated);
+                if (main.Navigation.ModalStack.Count > 0 && useModalNavigation != false)
+                {
+                    left = await main.Navigation.PopModalAsync(animated);
+                }
+                else
+                {
+                    var navigation = PageTree.Ancestor<NavigationPage>(_owner) ?? PageTree.DetailNavigation();
+                    if (navigation == null || navigation.CurrentPage == navigation.RootPage) return false;
+                    left = await navigation.PopAsync(animated);
+                }
             }
-            else
-            {
-                var navigation = PageTree.Ancestor<NavigationPage>(_owner) ?? PageTree.DetailNavigation();
-                if (navigation == null || navigation.CurrentPage == navigation.RootPage) return false;
-                left = await navigation.PopAsync(animated);
-            }
+            finally { _popping = false; }
 
             PageTree.Call<INavigatedAware>(left, aware => aware.OnNavigatedFrom(parameters));
             PageTree.Call<INavigatedAware>(PageTree.CurrentPage(), aware => aware.OnNavigatedTo(parameters));
             return true;
+        }
+
+        /// <summary>True while a navigation service pops pages; any other pop came from the device (the system back).</summary>
+        private static bool _popping;
+
+        /// <summary>A page popped by the device: the page that left and the page now shown are told, as on a GoBackAsync.</summary>
+        internal static void HandleSystemGoBack(Page left)
+        {
+            if (_popping) return;
+            var parameters = new NavigationParameters();
+            PageTree.Call<INavigatedAware>(left, aware => aware.OnNavigatedFrom(parameters));
+            PageTree.Call<INavigatedAware>(PageTree.CurrentPage(), aware => aware.OnNavigatedTo(parameters));
         }
     }
 }

@@ -37,6 +37,8 @@ namespace Prism.Unity
             ViewModelLocator.ViewModelFactory = (view, viewModelType) => container.Resolve(viewModelType, null,
                 new DependencyOverride(typeof(INavigationService), new PageNavigationService(container, view)));
 
+            ModalPopped += (sender, e) => PageNavigationService.HandleSystemGoBack(e.Modal);
+
             RegisterTypes();
             OnInitialized();
         }

@@ -23,20 +23,31 @@ namespace SyteTra.Tests
         public void HarvestReportedOnlineNotchesTheTag()
         {
             using var run = Licensed();
-            run.Do("tap Harvest Tags", "select Deer Tag 1", "pick 2 Doe", "pick 4 Henrico", "pick 5 Central Piedmont");
+            run.Do("tap Harvest Tags", "select Deer Tag 1", "pick 3 Doe", "pick 5 Henrico", "pick 6 Central Piedmont");
             Assert.DoesNotContain("CWD", run.Screen);
             Assert.Contains("dialog: Weapon Required", Save(run));
-            run.Do("tap OK", "pick 3 Firearm");
+            run.Do("tap OK", "pick 4 Firearm");
             Assert.Contains("Confirmation Number:\nGC5002", Save(run).Replace("\r", ""));
             Assert.Contains("== Game Check History", run.Do("tap OK"));
-            Assert.Contains("Deer Tag 1 | Notched", run.Do("back", "back", "tap Harvest Tags", "tap Notched"));
+            Assert.Contains("Deer Tag 1 | Notched", run.Do("back", "tap Harvest Tags", "tap Notched"));
+        }
+
+        [Fact]
+        public void AHarvestDateAndTimeChangedByKeyboardAreTheOnesSent()
+        {
+            using var run = Licensed();
+            var day = System.DateTime.Today.AddDays(-1);
+            run.Do("tap Harvest Tags", "select Deer Tag 1", "type 4 " + day.ToString("yyyy"), "type 2 " + day.ToString("MM"), "type 3 " + day.ToString("dd"),
+                "pick time 07:30 AM", "pick 3 Doe", "pick 4 Firearm", "pick 5 Henrico", "pick 6 Central Piedmont");
+            Save(run);
+            Assert.Contains("Date | " + day.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + " 07:30:00 | Time | 7:30 AM", run.Do("tap OK"));
         }
 
         [Fact]
         public void HarvestReportedOfflineIsSentWhenOnline()
         {
             using var run = Licensed();
-            run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 3 Doe", "pick 4 Archery", "pick 5 Henrico", "pick 6 Central Piedmont");
+            run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 4 Doe", "pick 5 Archery", "pick 6 Henrico", "pick 7 Central Piedmont");
             Assert.Contains("dialog: No Web Connection", Save(run));
             Assert.Contains("** NOT SENT **", run.Do("tap OK"));
             Assert.Contains("dialog: Game Check Sent", run.Do("online"));
@@ -68,7 +79,7 @@ namespace SyteTra.Tests
             run.Do("offline", "tap Report a Harvest", "type 1 99");
             Assert.Contains("dialog: No Tag Found", run.Do("tap Lookup"));
             Assert.Contains("dialog: Out of Season", run.Do("tap OK", "type 1 5", "tap Lookup"));
-            Assert.Contains("picker#2 <Select a species>: Deer", run.Do("tap OK", "type 1 3", "tap Lookup"));
+            Assert.Contains("picker#3 <Select a species>: Deer", run.Do("tap OK", "type 1 3", "tap Lookup"));
         }
 
         [Fact]
@@ -84,7 +95,7 @@ namespace SyteTra.Tests
         public void MapPinComesBackToTheLocationQuestion()
         {
             using var run = Licensed();
-            run.Do("tap Harvest Tags", "select Deer Tag 1", "pick 4 Warren");
+            run.Do("tap Harvest Tags", "select Deer Tag 1", "pick 5 Warren");
             Assert.Contains("CWD sampling station", run.Screen);
             run.Do("tap Show Map", "maptap 37.6 -77.5");
             Assert.Contains("pin: Deer was killed at this location (37.6, -77.5)", run.Screen);
@@ -143,23 +154,23 @@ namespace SyteTra.Tests
         public void HarvestValidationStopsAtEachMissingOrWrongAnswer()
         {
             using var run = Licensed();
-            run.Do("tap Harvest Tags", "select Deer Tag 1", "type 4 2099");
-            Assert.Contains("dialog: Harvest Date In Future", Save(run));
+            run.Do("tap Harvest Tags", "select Deer Tag 1", "type 4 " + (System.DateTime.Now.Year - 1));
+            Assert.Contains("dialog: Harvest Date Too Old", Save(run));
             run.Do("tap OK", "type 4 " + System.DateTime.Now.Year);
             Assert.Contains("dialog: Sex Required", Save(run));
-            run.Do("tap OK", "pick 2 Antlered Buck", "type 5 40", "pick 3 Firearm");
+            run.Do("tap OK", "pick 3 Antlered Buck", "type 5 40", "pick 4 Firearm");
             Assert.Contains("dialog: Number of antler points Invalid - Please enter a number between 1 and 30", Save(run));
             run.Do("tap OK", "type 5 8");
             Assert.Contains("dialog: Harvest County Required", Save(run));
-            run.Do("tap OK", "pick 4 Warren");
+            run.Do("tap OK", "pick 5 Warren");
             Assert.Contains("dialog: Land Type Required", Save(run));
-            run.Do("tap OK", "pick 6 Wildlife Management Area");
+            run.Do("tap OK", "pick 7 Wildlife Management Area");
             Assert.Contains("dialog: Wildlife Management Area Required", Save(run));
-            run.Do("tap OK", "pick 7 Thompson");
+            run.Do("tap OK", "pick 8 Thompson");
             Assert.Contains("dialog: Deer Management Unit Required", Save(run));
-            run.Do("tap OK", "pick 8 Northern");
+            run.Do("tap OK", "pick 9 Northern");
             Assert.Contains("dialog: Will you bring this deer's head to a CWD sampling station? Required", Save(run));
-            run.Do("tap OK", "pick 5 Yes");
+            run.Do("tap OK", "pick 6 Yes");
             Assert.Contains("dialog: Game Check Sent", Save(run));
         }
 
@@ -172,7 +183,7 @@ namespace SyteTra.Tests
         public void UnsentHarvestTheServerRefusesIsRetriedThenMayBeRemoved(int retries, string dialog)
         {
             using var run = Licensed();
-            run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 3 Doe", "pick 4 Archery", "pick 5 Henrico", "pick 6 Central Piedmont");
+            run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 4 Doe", "pick 5 Archery", "pick 6 Henrico", "pick 7 Central Piedmont");
             Save(run);
             run.Do("tap OK");
             var record = GameChecks().Records.Single();
@@ -187,14 +198,14 @@ namespace SyteTra.Tests
             }
             run.Do("tap Remove Record");
             Assert.Empty(GameChecks().Records);
-            Assert.Contains("Deer Tag 3", run.Do("back", "back", "tap Harvest Tags"));
+            Assert.Contains("Deer Tag 3", run.Do("back", "tap Harvest Tags"));
         }
 
         [Fact]
         public void RefreshKeepsAnotherCustomersUnsentRecordOnce()
         {
             using var run = Licensed();
-            run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 3 Doe", "pick 4 Archery", "pick 5 Henrico", "pick 6 Central Piedmont");
+            run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 4 Doe", "pick 5 Archery", "pick 6 Henrico", "pick 7 Central Piedmont");
             Save(run);
             run.Do("tap OK");
             var service = GameChecks();

@@ -181,6 +181,26 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void SystemBackOntoHomeRunsHomesChecksAgain()
+        {
+            using var run = AtHome();
+            ServeChangedConfig("TalteDor", "\"IsLatestVersion\": true", "\"IsLatestVersion\": false");
+            run.Do("drawer", "tap Sync App Data", "select Home");
+            Assert.Contains("[Update Now]", run.Do("back"));
+        }
+
+        [Theory]
+        [InlineData("taltedor://license?cid=100002")]
+        [InlineData("taltedor://license?oid=5002", "tap Yes")]
+        public void ALinkFromOutsideTheAppOpensItsCustomersLicenceAdd(string link, string answer = "")
+        {
+            using var run = AtHome();
+            var screen = run.Do("open " + link, answer);
+            Assert.Contains("== Add License", screen);
+            Assert.Contains("<License Name>: John Public", screen);
+        }
+
+        [Fact]
         public void MaintenanceWindowShowsOnTheHomeVisit()
         {
             using var run = AtHome();
