@@ -44,13 +44,31 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void ATurkeyReportedTodayIsSentWhenItsWindowIsOneDay()
+        {
+            using var run = Licensed();
+            run.Do("tap Harvest Tags", "select Spring Turkey Tag", "pick 2 Gobbler", "pick 3 Shotgun", "pick 4 Henrico", "pick 5 Central Piedmont");
+            Assert.Contains("Confirmation Number:\nGC5002", Save(run).Replace("\r", ""));
+        }
+
+        [Fact]
+        public void TheCwdAnswerShowsAndHidesTheDropOffQuestion()
+        {
+            using var run = Licensed();
+            run.Do("tap Harvest Tags", "select Deer Tag 1", "pick 3 Doe", "pick 4 Firearm", "pick 5 Warren");
+            Assert.Contains("\"Sample drop-off location\"", run.Do("pick 6 Yes"));
+            Assert.DoesNotContain("\"Sample drop-off location\"", run.Do("pick 8 Private Land", "pick 6 No"));
+            Assert.Contains("dialog: Game Check Sent", run.Do("pick 8 Northern", "tap Save and Submit", "tap Submit"));
+        }
+
+        [Fact]
         public void HarvestReportedOfflineIsSentWhenOnline()
         {
             using var run = Licensed();
             run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 4 Doe", "pick 5 Archery", "pick 6 Henrico", "pick 7 Central Piedmont");
             Assert.Contains("dialog: No Web Connection", Save(run));
             Assert.Contains("** NOT SENT **", run.Do("tap OK"));
-            Assert.Contains("dialog: Game Check Sent", run.Do("online"));
+            Assert.Contains("dialog: Game Check Sent - Your saved harvest has been sent.", run.Do("online"));
             Assert.Contains("Conf Number | GC5002", run.Do("tap OK", "drawer", "tap Harvest History"));
         }
 
@@ -123,6 +141,14 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void ALicenceLookupWithoutADateOfBirthIsStopped()
+        {
+            using var run = new AppRun("TalteDor");
+            run.Do("tap Continue as Guest", "tap My Licenses", "tap Add Another License", "type 4 Sample");
+            Assert.Contains("dialog: Date of Birth Required", run.Do("tap Save and Submit"));
+        }
+
+        [Fact]
         public void CheckInSavedOfflineIsSentFromItsHistory()
         {
             using var run = Licensed();
@@ -170,7 +196,7 @@ namespace SyteTra.Tests
             Assert.Contains("dialog: Deer Management Unit Required", Save(run));
             run.Do("tap OK", "pick 9 Northern");
             Assert.Contains("dialog: Will you bring this deer's head to a CWD sampling station? Required", Save(run));
-            run.Do("tap OK", "pick 6 Yes");
+            run.Do("tap OK", "pick 6 No");
             Assert.Contains("dialog: Game Check Sent", Save(run));
         }
 

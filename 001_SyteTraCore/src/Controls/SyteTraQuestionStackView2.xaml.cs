@@ -21,7 +21,8 @@ namespace SyteTra.Core.Controls
 		public SyteTraQuestionStackView2()
 		{
 			InitializeComponent();
-			// The commands are static, so each new instance replaces them for every stack.
+			// The info command is static, so each new instance replaces it for every stack; each
+			// stack has its own answer-changed command, which refreshes only its own questions.
 			AnswerChangedCommand = new DelegateCommand(OnAnswerChangedCommand);
 			InfoButtonCommand = new DelegateCommand<Object>(OnInfoButtonCommand);
             TheStack = this;
@@ -55,10 +56,8 @@ namespace SyteTra.Core.Controls
 
 		private static void OnItemsSourceChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-            // This re-points the shared stack and question list at the control whose ItemsSource
-            // just changed.
+            // This re-points the shared stack at the control whose ItemsSource just changed.
             TheStack = (SyteTraQuestionStackView2)bindable;
-            Questions = TheStack.ItemsSource;
 			var incc = newValue as INotifyCollectionChanged;
             if (incc != null)
             {
@@ -91,17 +90,16 @@ namespace SyteTra.Core.Controls
 		}
 
 		/// <summary>
-		/// These are static, so all instances share them. RefreshItems walks whichever collection
-		/// was assigned most recently.
+		/// The stack and the info command are static, so all instances share them. The
+		/// answer-changed command belongs to each stack.
 		/// </summary>
 		private static SyteTraQuestionStackView2 TheStack { get; set; }
-		private static ObservableCollection<QuestionHelper> Questions { get; set; }
-		private static DelegateCommand AnswerChangedCommand { get; set; }
+		private DelegateCommand AnswerChangedCommand { get; set; }
 		private static DelegateCommand<Object> InfoButtonCommand { get; set; }
 
-		static void OnAnswerChangedCommand()
+		void OnAnswerChangedCommand()
 		{
-			RefreshItems();
+			RefreshItems(ItemsSource);
 		}
 
 		void OnInfoButtonCommand(Object obj)
@@ -142,50 +140,50 @@ namespace SyteTra.Core.Controls
 							questionsListView.ItemsSource[i].Question.Answer =
 								questionsListView.ItemsSource[i].Question.Options.FirstOrDefault(o => o.Id == questionsListView.ItemsSource[i].Question.Default);
 						}
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						QuestionDropdownPickerView dropdownQuestion = new QuestionDropdownPickerView();
 						dropdownQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(dropdownQuestion, 0, i);
 						break;
 					case QuestionType.Number:
 						QuestionNumberView numberQuestion = new QuestionNumberView();
-                        questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                        questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						numberQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(numberQuestion, 0, i);
 						break;
 					case QuestionType.Text:
 						QuestionTextView textQuestion = new QuestionTextView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						textQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(textQuestion, 0, i);
 						break;
 					case QuestionType.InfoOnly:
 						QuestionInfoView infoQuestion = new QuestionInfoView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						infoQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(infoQuestion, 0, i);
 						break;
 					case QuestionType.SingleImage:
 						QuestionSingleImageView imageQuestion = new QuestionSingleImageView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						imageQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(imageQuestion, 0, i);
 						break;
 					case QuestionType.County:
 						QuestionCountyView countyQuestion = new QuestionCountyView();
-                        questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                        questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
                         countyQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(countyQuestion, 0, i);
 						break;
 					case QuestionType.LandType:
 						QuestionLandTypeView landTypeQuestion = new QuestionLandTypeView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						landTypeQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(landTypeQuestion, 0, i);
 						break;
 					case QuestionType.WMA:
 						QuestionWMAView wmaQuestion = new QuestionWMAView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
                         wmaQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(wmaQuestion, 0, i);
 						break;
@@ -197,14 +195,14 @@ namespace SyteTra.Core.Controls
 							questionsListView.ItemsSource[i].Question.Answer =
 								CoreApp.Config.States.FirstOrDefault(o => o.Abbreviation == questionsListView.ItemsSource[i].Question.Default);
 						}
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						QuestionStateView stateQuestion = new QuestionStateView();
 						stateQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(stateQuestion, 0, i);
 						break;
 					case QuestionType.Address:
 						QuestionAddressView addrQuestion = new QuestionAddressView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						// A fresh address is assigned on every load, so a rebuild drops any
 						// address already entered.
 						questionsListView.ItemsSource[i].Question.Answer = new FormsAddress();
@@ -214,20 +212,20 @@ namespace SyteTra.Core.Controls
 						break;
 					case QuestionType.License:
 						QuestionLicenseView licenseQuestion = new QuestionLicenseView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						licenseQuestion.BindingContext = questionsListView.ItemsSource[i];
 						licenseQuestion.ParentContext = TheStack.BindingContext;
 						questionsListView.questionGrid2.Children.Add(licenseQuestion, 0, i);
 						break;
 					case QuestionType.GPSCoordinates:
 						QuestionGPSCoordinates gpsQuestion = new QuestionGPSCoordinates();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						gpsQuestion.BindingContext = questionsListView.ItemsSource[i];
 						questionsListView.questionGrid2.Children.Add(gpsQuestion, 0, i);
 						break;
 					case QuestionType.Date:
 						QuestionDateView dateQuestion = new QuestionDateView();
-						questionsListView.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+						questionsListView.ItemsSource[i].ChangedCommand = questionsListView.AnswerChangedCommand;
 						try
 						{
 							// The date answer is reset to DateTime.MinValue on every load.
@@ -243,13 +241,13 @@ namespace SyteTra.Core.Controls
 			}
 			// This runs after all views exist, so the first visibility pass sees the defaults set
 			// above.
-			RefreshItems();
+			RefreshItems(questionsListView.ItemsSource);
 		}
 
-		static void RefreshItems()
+		static void RefreshItems(ObservableCollection<QuestionHelper> questions)
 		{
-            if (Questions == null) { return; }
-			foreach (var question in Questions)
+            if (questions == null) { return; }
+			foreach (var question in questions)
 			{
                 bool isVisible = true;
 				if (question.Question.Conditions?.Count > 0 && question.Question.ExtraQuestionCounties == null)
@@ -264,7 +262,7 @@ namespace SyteTra.Core.Controls
 						// order in this same pass. A dependency listed earlier is judged by its
 						// new visibility; one listed later is judged by its visibility from the
 						// previous pass.
-						var otherQuestion = Questions.Where(oq => oq.Question.DtoName == condition.OtherQuestion && oq.IsVisible).FirstOrDefault();
+						var otherQuestion = questions.Where(oq => oq.Question.DtoName == condition.OtherQuestion && oq.IsVisible).FirstOrDefault();
 						if (otherQuestion != null)
 						{
 							switch (otherQuestion.Question.Type)
@@ -352,7 +350,7 @@ namespace SyteTra.Core.Controls
 					{
 						foreach (var filter in question.Question.Filters)
 						{
-							var otherQuestion = Questions.Where(oq => oq.Question.DtoName == filter.OtherQuestion && oq.IsVisible).FirstOrDefault();
+							var otherQuestion = questions.Where(oq => oq.Question.DtoName == filter.OtherQuestion && oq.IsVisible).FirstOrDefault();
 							if (otherQuestion != null)
 							{
 								int questionCounty = 0;

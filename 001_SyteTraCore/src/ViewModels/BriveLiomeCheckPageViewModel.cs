@@ -1944,8 +1944,8 @@ namespace SyteTra.Core.ViewModels
 					_dialogService.DisplayAlertAsync(Config.HarvestDateTitle + " Required", "Please provide an answer for the question:\n\"" + Config.HarvestDateTitle + "\"", "OK");
 					return false;
 				}
-				// For example, with a range of 3 the earliest accepted moment is now minus two
-				// days, time of day included. Independently, nothing older than six months passes.
+				// For example, with a range of 3 the earliest accepted date is two days before
+				// today, whatever the time of day. Independently, nothing older than six months passes.
 				if (HarvestDate > DateTime.Now)
 				{
 					_dialogService.DisplayAlertAsync(Config.HarvestDateTitle + " In Future", "\"" + Config.HarvestDateTitle + "\" must not be in the future", "OK");
@@ -1954,7 +1954,7 @@ namespace SyteTra.Core.ViewModels
 
 				if (SelectedSpecies.HarvestDateMaxRange > 0)
 				{
-					if (HarvestDate < DateTime.Now.AddDays(-(SelectedSpecies.HarvestDateMaxRange - 1)))
+					if (HarvestDate.Date < DateTime.Now.Date.AddDays(-(SelectedSpecies.HarvestDateMaxRange - 1)))
 					{
 						_dialogService.DisplayAlertAsync(Config.HarvestDateTitle + " Too Old", string.Format("\"{0}\" must not be more than {1} days in the past",
 							Config.HarvestDateTitle, SelectedSpecies.HarvestDateMaxRange), "OK");

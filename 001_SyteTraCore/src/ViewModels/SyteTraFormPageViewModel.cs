@@ -366,7 +366,8 @@ namespace SyteTra.Core.ViewModels
                 if (!question.IsVisible)
                     continue;
                 var q = question.Question;
-                var answer = q.Answer?.ToString();
+                // The date control leaves DateTime.MinValue when no date was entered.
+                var answer = Equals(q.Answer, DateTime.MinValue) ? null : q.Answer?.ToString();
                 if (string.IsNullOrEmpty(answer))
                 {
                     if (q.CanBeEmpty)
