@@ -72,6 +72,7 @@ namespace SyteTra.Core.Droid
 
             DependencyService.Get<IPlatformNotificationService>().Register();
             Renderers.CustomMapRenderer.Attach();
+            Renderers.HybridWebViewRenderer.Attach();
             PushNotificationManager.Initialize(this, new PushHandlerService(), false);
 
             base.OnCreate(bundle);

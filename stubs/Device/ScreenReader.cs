@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 
@@ -284,10 +283,10 @@ namespace StandIn
 
         static string WebAddress(WebView web)
         {
-            // Web views of the app may carry their own address property (Uri, or a text Source).
-            foreach (var name in new[] { "Uri", "Source" })
-                if (web.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)?.GetValue(web) is string own && own.Length > 0)
-                    return own;
+            // What the phone's web engine shows, else what the view was given.
+            var shown = Xamarin.Forms.Platform.Android.WebViewEngine.Shown(web);
+            if (shown != null)
+                return shown;
             switch (web.Source)
             {
                 case UrlWebViewSource url: return url.Url;

@@ -1,6 +1,6 @@
 // Stand-in for the Android phone: starts an app's activity on its main thread as Android does, shows the screen
 // as text and carries out what the user does (tap, type, pick, select, back, drawer, pull, dialogs, network, GPS, camera,
-// links in a web page, the app put to sleep and resumed).
+// links in a web page and its script's calls, the app put to sleep and resumed).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -183,7 +183,7 @@ namespace StandIn
         string Execute(string verb, string rest)
         {
             // An open dialog takes every touch: a tap answers it, anything else on screen waits.
-            if (OpenDialog != null && (verb == "tap" || verb == "type" || verb == "pick" || verb == "select" || verb == "drawer" || verb == "pin" || verb == "link" || verb == "pull"))
+            if (OpenDialog != null && (verb == "tap" || verb == "type" || verb == "pick" || verb == "select" || verb == "drawer" || verb == "pin" || verb == "link" || verb == "pull" || verb == "script"))
                 return verb == "tap" ? Answer(rest) : "a dialog is open: answer it first";
 
             switch (verb)
@@ -257,6 +257,13 @@ namespace StandIn
                     typeof(Activity).GetMethod("OnNewIntent", BindingFlags.Instance | BindingFlags.NonPublic)
                         .Invoke(_activity, new object[] { new Android.Content.Intent(Android.Content.Intent.ActionView, link) });
                     return null;
+                case "script":
+                    // The web page's own script calls the app: invokeCSharpAction(data).
+                    var page = Read().Targets.FirstOrDefault(t => t.Kind == "web");
+                    if (page == null)
+                        return "no web page here";
+                    return Xamarin.Forms.Platform.Android.WebViewEngine.CallScript((WebView)page.Element, "invokeCSharpAction", rest)
+                        ? null : "the page has no function invokeCSharpAction";
                 case "sleep":
                     Application.Current.SendSleep(); // the activity is paused (home button, screen off)
                     return null;
@@ -270,7 +277,7 @@ namespace StandIn
                     pin.Touch();
                     return null;
                 default:
-                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, pull, push, link, open, sleep, resume, wait, quit)";
+                    return "unknown command \"" + verb + "\" (tap, type, pick, select, back, drawer, answer, offline, online, gps, scan, maptap, pin, pull, push, link, script, open, sleep, resume, wait, quit)";
             }
         }
 

@@ -135,10 +135,18 @@ namespace SyteTra.Tests
             run.Do("back");
             var hybrid = run.Do("select Hunter Education", "wait 300");
             Assert.Contains("web: " + Url("HUNTER_EDUCATION"), hybrid);
-            Assert.Contains("== Hunter Education", run.Do("tap <", "tap >"));
-            Shown<HybridWebView>(Application.Current.MainPage).InvokeAction("hunter");
-            Assert.Contains("dialog: Alert - Hello hunter", run.Do("wait 100"));
+            Assert.Contains("web: " + Url("HUNTER_EDUCATION"), run.Do("link /COURSES", "tap <"));
+            Assert.Contains("web: " + Url("COURSES"), run.Do("tap >"));
+            Assert.Contains("dialog: Alert - Hello hunter", run.Do("script hunter"));
             Assert.Contains("== Hunting Info", run.Do("tap OK", "tap Back to Hunting Info"));
+        }
+
+        [Fact]
+        public void TheWebViewTestPageShowsItsPageAndItsScriptGreets()
+        {
+            using var run = new AppRun("CyroRex");
+            Assert.Contains("web: page: HybridWebView Test Enter name:", run.Do("tap More", "select Web View Test"));
+            Assert.Contains("dialog: Alert - Hello Ann", run.Do("script Ann"));
         }
 
         [Fact]
