@@ -341,7 +341,7 @@ namespace Servers
             Api("EBIRDAPIURL", "GET", false, (c, b) =>
             {
                 var q = c.Request.Query;
-                if (string.IsNullOrEmpty(c.Request.Headers["x-eBirdApiToken"])) return Results.Text("Unauthorized", statusCode: 401);
+                if (c.Request.Headers["x-eBirdApiToken"] != st.Seed.EbirdToken) return Results.Text("Unauthorized", statusCode: 401);
                 if (!Num(q["lat"], out var lat) || !Num(q["lng"], out var lng)) return Results.BadRequest();
                 double dist = Num(q["dist"], out var km) ? km : 25, back = Num(q["back"], out var bk) ? bk : 14;
                 int max = int.TryParse(q["maxResults"], out var mr) ? mr : 100;

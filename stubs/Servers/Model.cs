@@ -24,6 +24,7 @@ namespace Servers
         public List<Place> Places = new List<Place>();
         public List<JsonObject> Mentors = new List<JsonObject>();
         public List<Bird> Birds = new List<Bird>();
+        public string EbirdToken;
     }
 
     public class Customer

@@ -191,7 +191,7 @@ namespace SyteTra.Core.Utilities
             {
                 using (var request = new HttpRequestMessage(new HttpMethod("GET"), url))
                 {
-                    request.Headers.TryAddWithoutValidation("x-eBirdApiToken", "YOUR_EBIRD_API_TOKEN");
+                    request.Headers.TryAddWithoutValidation("x-eBirdApiToken", auth);
 
                     var response = await client.SendAsync(request);
 
