@@ -103,6 +103,7 @@ namespace SyteTra.Core
 
 
             await NavigationService.NavigateAsync(MainPageUrl, parameters);
+            MessagingCenter.Send(this, "Launched");
         }
 
         public IUnityContainer GetContainer()

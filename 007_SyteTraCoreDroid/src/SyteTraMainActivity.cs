@@ -77,8 +77,8 @@ namespace SyteTra.Core.Droid
 
             base.OnCreate(bundle);
 
-            // The app is created and loaded after this returns; the link is handed to it then.
-            Device.BeginInvokeOnMainThread(() => OpenLink(Intent));
+            // The app is created and loaded after this returns; the link is handed to it once its first navigation has ended.
+            MessagingCenter.Subscribe<SyteTraFormsApp>(this, "Launched", (app) => OpenLink(Intent));
         }
 
         /// <summary>

@@ -39,8 +39,9 @@ namespace StandIn
             public Action<string> Answer;
         }
 
-        /// <summary>Starts the app (TalteDor or CyroRex): the activity its manifest names as launcher is created and OnCreate called on the main thread.</summary>
-        public string Start(string app)
+        /// <summary>Starts the app (TalteDor or CyroRex): the activity its manifest names as launcher is created and OnCreate called on the main thread.
+        /// Started from a link (a link opened while the app isn't running), the activity that views the link's scheme gets it as its intent.</summary>
+        public string Start(string app, string link = null)
         {
             HttpWatch.Start();
             _app = app;
@@ -52,8 +53,10 @@ namespace StandIn
                 _ui.Invoke(() =>
                 {
                     ListenForDialogs();
-                    _activity = (Activity)Activator.CreateInstance(Manifest.Activity(app, Manifest.Launcher(app)));
-                    _activity.Intent = new Android.Content.Intent(Android.Content.Intent.ActionMain);
+                    var uri = link == null ? null : Android.Net.Uri.Parse(link);
+                    _activity = (Activity)Activator.CreateInstance(Manifest.Activity(app, uri == null ? Manifest.Launcher(app)
+                        : Manifest.Viewer(app, uri.Scheme) ?? throw new InvalidOperationException("no activity of " + app + " opens " + uri.Scheme + " links")));
+                    _activity.Intent = uri == null ? new Android.Content.Intent(Android.Content.Intent.ActionMain) : new Android.Content.Intent(Android.Content.Intent.ActionView, uri);
                     typeof(Activity).GetMethod("OnCreate", BindingFlags.Instance | BindingFlags.NonPublic)
                         .Invoke(_activity, new object[] { null });
                     return true;

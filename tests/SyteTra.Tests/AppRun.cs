@@ -18,7 +18,7 @@ namespace SyteTra.Tests
         public StandInPhone Phone { get; } = new StandInPhone();
         public string Screen { get; private set; }
 
-        public AppRun(string app, bool online = true)
+        public AppRun(string app, bool online = true, string link = null)
         {
             var url = Server.Url;
             Http.PostAsync(url + "/admin/reset", null).Result.EnsureSuccessStatusCode();
@@ -27,7 +27,7 @@ namespace SyteTra.Tests
             Environment.SetEnvironmentVariable("SYTETRA_DATA", folder);
             PhoneState.Phone.IsConnected = online;
             PhoneState.Phone.SetPosition(37.5407, -77.4360);
-            Screen = Phone.Start(app);
+            Screen = Phone.Start(app, link);
         }
 
         /// <summary>Runs stand-in phone commands in order; returns the screen after the last one.</summary>

@@ -201,6 +201,14 @@ namespace SyteTra.Tests
         }
 
         [Fact]
+        public void AnAppStartedByALinkOpensItsCustomersLicenceAdd()
+        {
+            using var run = new AppRun("CyroRex", link: "cyrorex://license?cid=100001");
+            Assert.Contains("== Add License", run.Screen);
+            Assert.Contains("<License Name>: Jane Sample", run.Screen);
+        }
+
+        [Fact]
         public void MaintenanceWindowShowsOnTheHomeVisit()
         {
             using var run = AtHome();
