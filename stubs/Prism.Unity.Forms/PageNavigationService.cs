@@ -129,8 +129,7 @@ namespace Prism.Navigation
             }
             finally { _popping = false; }
 
-            PageTree.Call<INavigatedAware>(left, aware => aware.OnNavigatedFrom(parameters));
-            PageTree.Call<INavigatedAware>(PageTree.CurrentPage(), aware => aware.OnNavigatedTo(parameters));
+            WentBack(left, parameters);
             return true;
         }
 
@@ -140,8 +139,13 @@ namespace Prism.Navigation
         /// <summary>A page popped by the device: the page that left and the page now shown are told, as on a GoBackAsync.</summary>
         internal static void HandleSystemGoBack(Page left)
         {
-            if (_popping) return;
-            var parameters = new NavigationParameters();
+            if (!_popping)
+                WentBack(left, new NavigationParameters());
+        }
+
+        /// <summary>The page that left and the page now shown are told of the go-back.</summary>
+        static void WentBack(Page left, NavigationParameters parameters)
+        {
             PageTree.Call<INavigatedAware>(left, aware => aware.OnNavigatedFrom(parameters));
             PageTree.Call<INavigatedAware>(PageTree.CurrentPage(), aware => aware.OnNavigatedTo(parameters));
         }
