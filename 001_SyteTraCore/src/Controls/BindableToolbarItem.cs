@@ -37,8 +37,8 @@ namespace SyteTra.Core.Controls
 			if (toolItem?.Parent == null)
 				return;
 
-			// Only a MasterDetailPage parent is supported. Any other parent makes this cast throw.
-			var items = ((MasterDetailPage)toolItem.Parent).ToolbarItems;
+			// The parent is expected to be a Page, which owns the toolbar items.
+			var items = ((Page)toolItem.Parent).ToolbarItems;
 
 			// First, check to see if we need to show or hide it
 			if ((bool)newValue)
