@@ -77,9 +77,11 @@ namespace SyteTra.Core.Controls
                         var dateEntryView = (CustomDateEntryView)bindable;
 
                         // Set text to new date values
+                        dateEntryView.isSettingText = true;
                         dateEntryView.MonthEntry.Text = ((DateTime)newValue).Month.ToString("00");
                         dateEntryView.DayEntry.Text = ((DateTime)newValue).Day.ToString("00");
                         dateEntryView.YearEntry.Text = ((DateTime)newValue).Year.ToString();
+                        dateEntryView.isSettingText = false;
 
                         // Fire changed event
                         DateChanged?.Invoke(bindable, new DateChangedEventArgs((DateTime)oldValue, (DateTime)newValue));
@@ -88,6 +90,8 @@ namespace SyteTra.Core.Controls
                 });
             }
         }
+
+        private bool isSettingText;
 
         public static event EventHandler<DateChangedEventArgs> DateChanged;
 
@@ -122,7 +126,7 @@ namespace SyteTra.Core.Controls
                     }
                     catch { }
                 });
-            }, null);
+            }, this);
         }
 
         ~CustomDateEntryView()
@@ -154,7 +158,7 @@ namespace SyteTra.Core.Controls
                 {
                     // Only "01" through "12" move focus. A single "1" waits for a second digit,
                     // and "13" stays without advancing.
-                    if (monthInt > 0 && monthInt < 13 && e.NewTextValue.Length == 2)
+                    if (monthInt > 0 && monthInt < 13 && e.NewTextValue.Length == 2 && !isSettingText)
                     {
                         MessagingCenter.Send(this, "Focus", "DAY");
                         SetDate();
