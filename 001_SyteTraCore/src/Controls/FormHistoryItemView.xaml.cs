@@ -172,7 +172,7 @@ namespace SyteTra.Core.Controls
 					AddRow (stack.questionGrid, questionnaire.Questions [i].ShortText, landType.Type);
 					break;
 				case QuestionType.Address:
-					var address = JObject.FromObject (questionnaire.Questions [i].Answer!)
+					var address = questionnaire.Questions [i].Answer == null ? null : JObject.FromObject (questionnaire.Questions [i].Answer!)
 						.ToObject<FormsAddress> ();
 					// Continue moves on to the next question without adding any rows.
 					if (address == null) {
