@@ -79,6 +79,7 @@ namespace SyteTra.Core.Controls
             view.questionGrid.RowDefinitions.Clear();
             var date = view.Record.Data.HarvestDate.ToString();
             bool hasTime = false;
+            bool locationAdded = false;
             // A harvest time of exactly midnight is treated as "date only". The text before the
             // first space is kept, and the separate Time string is appended. For example, "D T"
             // with Time "t" becomes "D t".
@@ -147,7 +148,7 @@ namespace SyteTra.Core.Controls
                 if (view.Record.Data.DisplayDescriptor != null) {
                     AddRow(view.questionGrid, "Description", view.Record.Data.DisplayDescriptor);                }
                 if (view.Record.LocationName != null) {
-                    AddRow(view.questionGrid, "Location", view.Record.LocationName);                }
+                    AddRow(view.questionGrid, "Location", view.Record.LocationName); locationAdded = true;                }
                 if (view.Record.Data.LandType != null) {
                     AddRow(view.questionGrid, "Land Type", view.Record.Data.LandType.Type);                }
                 if (view.Record.Data.Weapon != null) {
@@ -163,10 +164,10 @@ namespace SyteTra.Core.Controls
             }
             // A Location row is added for every record. It falls back to the county name when
             // LocationName is null or empty, and no row appears if both are missing.
-            if (view.Record.LocationName != null && view.Record.LocationName != "")
+            if (!locationAdded && view.Record.LocationName != null && view.Record.LocationName != "")
             {
                 AddRow(view.questionGrid, "Location", view.Record.LocationName);
-            } else
+            } else if (!locationAdded)
                 AddRow(view.questionGrid, "Location", view.Record.Data.County?.Name);
 
             if (view.Record.Sent)
