@@ -76,11 +76,11 @@ namespace SyteTra.Core.Controls
       }
     }
 
-    private static Action<string> action;
+    private Action<string> action;
 
     private static void OnWebActionChanged(BindableObject bindable, object oldValue, object newValue)
     {
-      action = (Action<string>)newValue;
+      ((HybridWebView)bindable).action = (Action<string>)newValue;
     }
 
     /* NAVIGAION EVENTS HANDELED BY MASTER PAGE */
