@@ -25,6 +25,8 @@ namespace SyteTra.Core.Controls
 
         private static Prism.Commands.DelegateCommand<object> ButtonCommand { get; set; }
 
+        private NotifyCollectionChangedEventHandler collectionChangedHandler;
+
         public SyteTraDashboard()
         {
             this.InitializeComponent();
@@ -84,13 +86,22 @@ namespace SyteTra.Core.Controls
         {
             ((SyteTraDashboard)bindable).ItemsSource = (IList)newValue;
 
+            var control = (SyteTraDashboard)bindable;
+            if (oldValue is INotifyCollectionChanged oldCollectionChanged && control.collectionChangedHandler != null)
+            {
+                oldCollectionChanged.CollectionChanged -= control.collectionChangedHandler;
+            }
+
+            control.collectionChangedHandler = null;
+
             // Adds and removals in an observable source rebuild the whole grid.
             if (newValue is INotifyCollectionChanged newCollectionChanged)
             {
-                newCollectionChanged.CollectionChanged += (sender, e) =>
+                control.collectionChangedHandler = (sender, e) =>
                 {
                     LoadItemsAndSetSelected(bindable);
                 };
+                newCollectionChanged.CollectionChanged += control.collectionChangedHandler;
             }
 
             LoadItemsAndSetSelected(bindable);
