@@ -16,8 +16,8 @@ namespace SyteTra.Core.Controls
     {
         /// <summary>
         /// These four members are static, so every instance of this control shares them. TheStack
-        /// and Questions hold the most recently constructed or rebound instance and its
-        /// ItemsSource, and RefreshItems reads only that Questions.
+        /// holds the most recently constructed or rebound instance, Questions holds the collection
+        /// most recently loaded or answered in, and RefreshItems reads only that Questions.
         /// </summary>
         private static SyteTraQuestionStackView TheStack { get; set; }
         private static ObservableCollection<QuestionHelper> Questions { get; set; }
@@ -45,7 +45,7 @@ namespace SyteTra.Core.Controls
             InitializeComponent();
 
             // Each construction replaces the shared commands. Questions loaded afterwards receive
-            // the newest instances.
+            // the newest info command.
             AnswerChangedCommand = new DelegateCommand(OnAnswerChangedCommand);
             InfoButtonCommand = new DelegateCommand<object>(OnInfoButtonCommand);
 
@@ -149,6 +149,9 @@ namespace SyteTra.Core.Controls
 
             view.questionGrid.Children.Clear();
             view.questionGrid.RowDefinitions.Clear();
+
+            var items = view.ItemsSource;
+            var changedCommand = new DelegateCommand(() => { Questions = items; RefreshItems(); });
 
             for (int i = 0; i < view.ItemsSource.Count; i++)
             {
@@ -258,9 +261,10 @@ namespace SyteTra.Core.Controls
                             var item = new QuestionAddressView();
                             view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
 
-                            // Every rebuild replaces the answer with a new empty FormsAddress,
-                            // including rebuilds caused by collection changes.
-                            view.ItemsSource[i].Question.Answer = new FormsAddress();
+                            // An empty FormsAddress is set only when there is no address answer
+                            // yet, so an entered address survives a rebuild.
+                            if (!(view.ItemsSource[i].Question.Answer is FormsAddress))
+                                view.ItemsSource[i].Question.Answer = new FormsAddress();
 
                             item.BindingContext = view.ItemsSource[i];
                             // This uses the binding context of the shared TheStack, which is the
@@ -300,9 +304,10 @@ namespace SyteTra.Core.Controls
                             view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
                             try
                             {
-                                // Every rebuild resets the date answer to DateTime.MinValue. An
-                                // exception here is swallowed, and the view is still added.
-                                view.ItemsSource[i].Question.Answer = DateTime.MinValue;
+                                // The date answer is set to DateTime.MinValue only when it holds no
+                                // date yet. An exception here is swallowed, and the view is still added.
+                                if (!(view.ItemsSource[i].Question.Answer is DateTime))
+                                    view.ItemsSource[i].Question.Answer = DateTime.MinValue;
                                 item.BindingContext = view.ItemsSource[i];
                             }
                             catch (Exception) { }
@@ -310,10 +315,13 @@ namespace SyteTra.Core.Controls
                             break;
                         }
                 }
+
+                view.ItemsSource[i].ChangedCommand = changedCommand;
             }
 
             // Runs after all rows exist so that hiding a question collapses a row that is already
             // there.
+            Questions = view.ItemsSource;
             RefreshItems();
         }
 
