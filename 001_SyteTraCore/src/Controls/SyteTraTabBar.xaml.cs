@@ -23,8 +23,7 @@ namespace SyteTra.Core.Controls
 		#region Properties
 
 		/// <summary>
-		/// The list is expected to hold TabBarItem objects, and the replacement lookup needs it to
-		/// be a List&lt;TabBarItem&gt;.
+		/// The list is expected to hold TabBarItem objects.
 		/// </summary>
 		public static readonly BindableProperty ItemsSourceProperty = 
 			BindableProperty.Create
@@ -35,8 +34,6 @@ namespace SyteTra.Core.Controls
 				propertyChanged: OnItemsSourceChanged
 			);
 
-		private static DelegateCommand<object> ButtonCommand { get; set; }
-
 		#endregion
 
 		#region Constructor
@@ -44,10 +41,6 @@ namespace SyteTra.Core.Controls
 		public SyteTraTabBar()
 		{
 			InitializeComponent();
-
-			// The command is static, so buttons built after this point get the handler of the most
-			// recently constructed bar.
-			ButtonCommand = new DelegateCommand<object>(OnButtonCommand);
 		}
 
 		#endregion
@@ -123,7 +116,7 @@ namespace SyteTra.Core.Controls
 			control.TabBarGrid.Children.Clear();
 			control.TabBarGrid.ColumnDefinitions.Clear();
 
-			TabBarItem replacementTabBarItem = ((List<TabBarItem>)control.ItemsSource).FirstOrDefault(r => r.ReplacesActiveTab);
+			TabBarItem replacementTabBarItem = control.ItemsSource.Cast<TabBarItem>().FirstOrDefault(r => r.ReplacesActiveTab);
 
 			//Add the columns
 			for (int i = 0; i < ((IList)control.ItemsSource).Count; i++)
@@ -137,6 +130,7 @@ namespace SyteTra.Core.Controls
 			}
 
 			//Add the tabs
+			int column = 0;
 			for (int i = 0; i < ((IList)control.ItemsSource).Count; i++)
 			{
 				TabBarItem item = (TabBarItem)control.ItemsSource[i];
@@ -162,7 +156,7 @@ namespace SyteTra.Core.Controls
 						helper.Item = control.ItemsSource[i];
 					}
 
-					helper.ButtonCommand = ButtonCommand;
+					helper.ButtonCommand = new DelegateCommand<object>(control.OnButtonCommand);
 
 					// Create the button
 					var button = new SyteTraTabBarButton
@@ -170,7 +164,7 @@ namespace SyteTra.Core.Controls
 						BindingContext = helper
 					};
 
-					control.TabBarGrid.Children.Add(button, i, 0);
+					control.TabBarGrid.Children.Add(button, column++, 0);
 				}
 			}
 		}
