@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -124,7 +125,7 @@ namespace SyteTra.Core
             get
             {
                 DateTime expireDateTime;
-                if (DateTime.TryParse(expires, out expireDateTime))
+                if (DateTime.TryParse(expires, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out expireDateTime))
                     return expireDateTime;
                 return DateTime.MinValue;
             }
