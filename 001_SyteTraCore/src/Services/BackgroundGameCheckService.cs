@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using SyteTra.Core.Interfaces;
@@ -45,6 +46,8 @@ namespace SyteTra.Core.Services
             }
             catch (Exception)
             {
+                if (Records == null)
+                    Records = new ObservableCollection<GameCheckRecord>();
             }
 
         }
@@ -141,7 +144,7 @@ namespace SyteTra.Core.Services
                             break;
 
                         case QuestionType.Text:
-                            var textAnswer = JObject.FromObject(question.Answer).ToObject<string>();
+                            var textAnswer = question.Answer?.ToString();
                             if (textAnswer != null)
                                 payload.Add(question.DtoName, textAnswer);
                             break;
@@ -165,10 +168,10 @@ namespace SyteTra.Core.Services
                                     double latitude;
                                     double longitude;
 
-                                    if (Double.TryParse(coords[0], out latitude))
+                                    if (Double.TryParse(coords[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude))
                                         payload.Add("Latitude", latitude);
 
-                                    if (Double.TryParse(coords[1], out longitude))
+                                    if (Double.TryParse(coords[1], NumberStyles.Float, CultureInfo.InvariantCulture, out longitude))
                                         payload.Add("Longitude", longitude);
                                 }
                             }
