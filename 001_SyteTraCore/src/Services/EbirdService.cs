@@ -54,15 +54,13 @@ namespace SyteTra.Core.Services
                 convertedList.Add(new TrailSpecies(e, false));
             }
             if (currentBirds != null) {
-                // Saved marks are carried over by position, not by name, so they line up only if
-                // the new list keeps the saved order. Saved entries past the new list's length are
-                // dropped.
-                int i = 0;
+                // Saved marks are carried over by name, so order changes do not move them. Saved
+                // species missing from the new list are dropped.
                 foreach (TrailSpecies t in currentBirds) {
-                    if (t.HasBeenSpotted && i < convertedList.Count) {
-                        convertedList[i].HasBeenSpotted = true;
+                    TrailSpecies match = t.HasBeenSpotted ? convertedList.Find(x => x.Name == t.Name) : null;
+                    if (match != null) {
+                        match.HasBeenSpotted = true;
                     }
-                    i++;
                 }
             }
 
@@ -180,6 +178,9 @@ namespace SyteTra.Core.Services
 
         public async Task<List<TrailSpecies>> GetEbirdsByLatLng(double lat, double lng, string trailStop) {
             var response = await GetEbirdInformation(lat, lng, trailStop);
+            if (response == null) {
+                return new List<TrailSpecies>();
+            }
             var converted = await ConvertEbirds(response, trailStop);
 
             return converted;
