@@ -70,7 +70,7 @@ namespace SyteTra.Core.Services
             }
             catch (Exception ex)
             {
-
+                this.Permits = new ObservableCollection<StoredPermit>();
             }
         }
 
@@ -248,7 +248,7 @@ namespace SyteTra.Core.Services
             List<StoredPermitMini> permits = new List<StoredPermitMini>();
             try
             {
-                permits = JsonConvert.DeserializeObject<List<StoredPermitMini>>(DependencyService.Get<IFileService>().LoadFile("customerpermits.json"));
+                permits = JsonConvert.DeserializeObject<List<StoredPermitMini>>(DependencyService.Get<IFileService>().LoadFile("customerpermits.json")) ?? new List<StoredPermitMini>();
             }
             catch (Exception ex)
             {
@@ -263,7 +263,7 @@ namespace SyteTra.Core.Services
             List<StoredPermitMini> permits = new List<StoredPermitMini>();
             try
             {
-                permits = JsonConvert.DeserializeObject<List<StoredPermitMini>>(DependencyService.Get<IFileService>().LoadFile("customerpermits.json"));
+                permits = JsonConvert.DeserializeObject<List<StoredPermitMini>>(DependencyService.Get<IFileService>().LoadFile("customerpermits.json")) ?? new List<StoredPermitMini>();
             }
             catch (Exception ex)
             {
@@ -279,7 +279,7 @@ namespace SyteTra.Core.Services
             List<StoredPermit> permits = new List<StoredPermit>();
             try
             {
-                permits = JsonConvert.DeserializeObject<List<StoredPermit>>(DependencyService.Get<IFileService>().LoadFile("customerpermits.json"));
+                permits = JsonConvert.DeserializeObject<List<StoredPermit>>(DependencyService.Get<IFileService>().LoadFile("customerpermits.json")) ?? new List<StoredPermit>();
             }
             catch (Exception ex)
             {
