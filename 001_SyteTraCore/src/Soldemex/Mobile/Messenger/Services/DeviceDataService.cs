@@ -33,7 +33,7 @@ namespace Soldemex.Mobile.Messenger.Services
 			{
 				DeviceDescription = DeviceInfoPlugin.Model,
 				DeviceFingerprint = fingerprint,
-				DeviceToken = GetDeviceToken(),
+				DeviceToken = GetDeviceToken?.Invoke(),
 				OsVersion = DeviceInfoPlugin.Version
 			};
 
