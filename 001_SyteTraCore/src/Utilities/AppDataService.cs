@@ -93,7 +93,7 @@ namespace SyteTra.Core.Utilities
             // instant is enough.
             var offset = DateTimeZoneProviders.Tzdb[zone].GetUtcOffset(Instant.FromUtc(year, month, day, hour, minute));
 
-            return int.Parse(offset.ToString("G", CultureInfo.InvariantCulture));
+            return offset.Seconds / 3600;
         }
 
         public async Task<string> GeoCodeAddress(Xamarin.Forms.Maps.Position pobj_Position)
@@ -214,7 +214,7 @@ namespace SyteTra.Core.Utilities
                         datadate = Convert.ToDateTime(item.Value.Date),
                         phasefile = pngFile,
                         MoonPhaseImage = svg,
-                        CityStateString = address.Locality + " " + address.AdminArea,
+                        CityStateString = address == null ? string.Empty : address.Locality + " " + address.AdminArea,
                         starfile = starRating.ToString()
                     };
 
@@ -362,7 +362,7 @@ namespace SyteTra.Core.Utilities
                 try
                 {
                     pred.time = DateTime.ParseExact(time, format, provider);
-                    pred.waterHeight = Convert.ToDouble(waterHeight);
+                    pred.waterHeight = Convert.ToDouble(waterHeight, provider);
 
                     // An entry is added only after both fields parse, so a half-filled prediction
                     // never reaches the list.
