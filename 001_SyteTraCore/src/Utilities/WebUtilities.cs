@@ -114,14 +114,12 @@ namespace SyteTra.Core.Utilities
                 _logService.LogDebug(LOG_SOURCE, $"FORM HEADERS: {form.Headers}");
 
 
-                using (var response = await httpClient.PostAsync(url, form))
-                {
-                    _logService.LogDebug(LOG_SOURCE, $"RESPONSE: {response}");
+                var response = await httpClient.PostAsync(url, form);
+                _logService.LogDebug(LOG_SOURCE, $"RESPONSE: {response}");
 
-                    if (response.IsSuccessStatusCode)
-                    {
-                        return response.Content;
-                    }
+                if (response.IsSuccessStatusCode)
+                {
+                    return response.Content;
                 }
 
                 // Returns null on a failed status or on any exception, so callers must check for
@@ -180,8 +178,8 @@ namespace SyteTra.Core.Utilities
         public async Task<EbirdResponse> MakeEbirdWebRequest(string url, double lat, double lng, string trailstopname, string auth, int maxResults = 15)
         {
             JsonSerializer serializer = new JsonSerializer();
-            string astring = lat.ToString();
-            string bstring = lng.ToString();
+            string astring = lat.ToString(CultureInfo.InvariantCulture);
+            string bstring = lng.ToString(CultureInfo.InvariantCulture);
             string cstring = maxResults.ToString();
             // For example, url ".../recent" with lat 47.6, lng -122.3 and maxResults 15 becomes
             // ".../recent/?lat=47.6&lng=-122.3&maxResults=15".
@@ -227,7 +225,7 @@ namespace SyteTra.Core.Utilities
             // applies right now rather than on any other day of the table.
             var offset = DateTimeZoneProviders.Tzdb[result].GetUtcOffset(Instant.FromUtc(year, month, day, hour, minute));
 
-            var offsetInhours = int.Parse(offset.ToString("G", CultureInfo.InvariantCulture));
+            var offsetInhours = (int)offset.ToTimeSpan().TotalHours;
             return offsetInhours;
         }
 
@@ -244,7 +242,7 @@ namespace SyteTra.Core.Utilities
             // Query pairs are appended directly, so url must already end in "?" or "&". For
             // example, lat 47.6, lng -122.3 and offset -7 give
             // "...&lat=47.6&lng=-122.3&tz=-7&multidays=31".
-            string finalURL = $"{url}year={year}&month={month}&day={day}&lat={lat}&lng={lng}&tz={offsetZone}&multidays=31";
+            string finalURL = $"{url}year={year}&month={month}&day={day}&lat={lat.ToString(CultureInfo.InvariantCulture)}&lng={lng.ToString(CultureInfo.InvariantCulture)}&tz={offsetZone}&multidays=31";
 
             using (HttpClient client = new HttpClient())
             {
