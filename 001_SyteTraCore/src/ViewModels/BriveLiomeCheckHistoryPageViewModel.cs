@@ -201,10 +201,16 @@ namespace SyteTra.Core.ViewModels
 
                 // The send and reload run off the calling thread. They only run when a connection
                 // is present; otherwise the user gets an alert and the list is left as it was.
-                await Task.Run(() =>
+                try
                 {
-                    ProcessUnsent();
-                });
+                    await Task.Run(() =>
+                    {
+                        ProcessUnsent();
+                    });
+                }
+                catch
+                {
+                }
             }
             else
             {
@@ -307,7 +313,7 @@ namespace SyteTra.Core.ViewModels
             }
             catch (Exception)
             {
-
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
             }
         }
 
