@@ -367,9 +367,11 @@ namespace SyteTra.Core.ViewModels
                     return;
 
                 Device.BeginInvokeOnMainThread(() => {
+                    var opened = false;
                     try
                     {
                         Device.OpenUri(new Uri(osLink));
+                        opened = true;
                     }
                     catch (Exception ex)
                     {
@@ -377,9 +379,9 @@ namespace SyteTra.Core.ViewModels
                     }
                     finally
                     {
-                        // The general link is opened after the platform link attempt, whether or
-                        // not that attempt threw.
-                        Device.OpenUri(new Uri(link));
+                        // The general link is opened only when the platform link attempt threw.
+                        if (!opened && !string.IsNullOrWhiteSpace(link))
+                            Device.OpenUri(new Uri(link));
                     }
                 });
                 return;
@@ -558,6 +560,7 @@ namespace SyteTra.Core.ViewModels
                 catch (Exception ex)
                 {
                     _logService.LogDebug(LOG_SOURCE, ex.ToString());
+                    UserDialogs.Instance.HideLoading();
                 }
             });
         }
