@@ -81,7 +81,7 @@ namespace SyteTra.Core.ViewModels
             _pageDialogService = pageDialogService;
 
             // Any sender publishing "OnScanResult" with a Result reaches this handler, which stays
-            // subscribed until a result arrives.
+            // subscribed until a result arrives or the page is left.
             MessagingCenter.Subscribe<object, Result>(this, "OnScanResult", async (sender, result) => {
                 await ProcessScanResult(result);
             });
@@ -151,9 +151,21 @@ namespace SyteTra.Core.ViewModels
             return true;
         }
 
+        public override void OnNavigatedTo(NavigationParameters parameters)
+        {
+            base.OnNavigatedTo(parameters);
+
+            MessagingCenter.Unsubscribe<object, Result>(this, "OnScanResult");
+            MessagingCenter.Subscribe<object, Result>(this, "OnScanResult", async (sender, result) => {
+                await ProcessScanResult(result);
+            });
+        }
+
         public override void OnNavigatedFrom(NavigationParameters parameters)
         {
             base.OnNavigatedFrom(parameters);
+
+            MessagingCenter.Unsubscribe<object, Result>(this, "OnScanResult");
 
             // Camera preview and analysis stop whenever the page is left.
             IsScanning = false;
