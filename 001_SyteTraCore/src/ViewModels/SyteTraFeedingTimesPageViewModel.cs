@@ -382,6 +382,9 @@ namespace SyteTra.Core.ViewModels
             }
             catch (Exception ex)
             {
+                _logService.Track(LOG_SOURCE, string.Format("{0}", ex), null);
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                ChangeLocationVisible = _configService.Config.ChangeSunMoonLocation;
                 await Task.Delay(1);
             }
         }
@@ -406,7 +409,7 @@ namespace SyteTra.Core.ViewModels
         {
             List<ZipCodeInfo> resZip = null;
 
-            if (!string.IsNullOrEmpty(LocationUpdateValue.Trim()))
+            if (!string.IsNullOrWhiteSpace(LocationUpdateValue))
             {
                 try
                 {
@@ -477,8 +480,6 @@ namespace SyteTra.Core.ViewModels
                         }
                         else
                         {
-                            var cityState = SelectedData.CityStateString;
-
                             _logService.Track(LOG_SOURCE, "Called OnChangeLocationCommand", null);
 
                             if (!IsBusy)
@@ -526,7 +527,15 @@ namespace SyteTra.Core.ViewModels
         {
             // Every branch below hides this loader.
             Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Loading", MaskType.Black);
-            feedingTimes = await CoreApp.AppUtilities.GetFeedingTimes(CurrentPosition.Latitude, CurrentPosition.Longitude);
+            try
+            {
+                feedingTimes = await CoreApp.AppUtilities.GetFeedingTimes(CurrentPosition.Latitude, CurrentPosition.Longitude);
+            }
+            catch
+            {
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                throw;
+            }
 
             // Lists with fewer than 7 items are neither cached nor shown, though feedingTimes
             // keeps them.
