@@ -152,7 +152,7 @@ namespace SyteTra.Core.ViewModels
             if (formsRecord != null)
             {
                 // Config is set only in OnNavigatingTo when a FormName parameter was passed.
-                if (Config.ShowCompleteButtonWarning)
+                if (Config != null && Config.ShowCompleteButtonWarning)
                 {
                     if (!(await _pageDialogService.DisplayAlertAsync(Config.CompleteButtonWarningTitle, Config.CompleteButtonWarningText, Config.CompleteButtonWarningAcceptButtonText, Config.CompleteButtonWarningCancelButtonText)))
                     {
@@ -188,9 +188,9 @@ namespace SyteTra.Core.ViewModels
                         await _formsService.AddOrUpdate(formsRecord);
                     }
                     else if (result.ErrorCode == -999)
-                        await _pageDialogService.DisplayAlertAsync(Config.CompleteNotSentWarningTitle, Config.CompleteNotSentWarningText, "OK");
+                        await _pageDialogService.DisplayAlertAsync(Config?.CompleteNotSentWarningTitle, Config?.CompleteNotSentWarningText, "OK");
                     else
-                        await _pageDialogService.DisplayAlertAsync(Config.CompleteFailedWarningTitle, Config.CompleteFailedWarningText, "OK");
+                        await _pageDialogService.DisplayAlertAsync(Config?.CompleteFailedWarningTitle, Config?.CompleteFailedWarningText, "OK");
                 }
 
                 RefreshList();
