@@ -402,6 +402,8 @@ namespace SyteTra.Core.ViewModels
                 return;
             _savingForm = true;
 
+            try
+            {
             if (!ValidateData())
             {
                 _savingForm = false;
@@ -521,16 +523,16 @@ namespace SyteTra.Core.ViewModels
                         if (returnValue != null)
                         {
                             var result = JObject.Parse(returnValue);
-                            // A record is marked sent only when the reply has no ErrorCode,
-                            // carries a ConfirmationNumber and store-and-forward is on. Otherwise
-                            // the stored copy keeps its unsent state.
-                            if (!result.ContainsKey("ErrorCode") && result["ConfirmationNumber"] != null &&
-                                FormConfig.StoreAndForwardEnabled)
+                            // A record is marked sent only when the reply has no ErrorCode and
+                            // carries a ConfirmationNumber, and is stored again only when
+                            // store-and-forward is on. Otherwise the stored copy keeps its unsent state.
+                            if (!result.ContainsKey("ErrorCode") && result["ConfirmationNumber"] != null)
                             {
                                 formsRecord.Sent = true;
                                 formsRecord.SentDate = DateTime.Now;
                                 formsRecord.ConfirmationNumber = (string) result["ConfirmationNumber"];
-                                await _formsService.AddOrUpdate(formsRecord);
+                                if (FormConfig.StoreAndForwardEnabled)
+                                    await _formsService.AddOrUpdate(formsRecord);
                                 UserDialogs.Instance.HideLoading();
 
                                 await _dialogService.DisplayAlertAsync(string.Format("{0} Sent", FormConfig.PageTitle),
@@ -550,6 +552,11 @@ namespace SyteTra.Core.ViewModels
                                     _eventAggregator.GetEvent<TabBarButtonEvent>()
                                         .Publish(_configService.Config.TabBarData[0]);
                                 }
+                            }
+                            else
+                            {
+                                UserDialogs.Instance.HideLoading();
+                                await _dialogService.DisplayAlertAsync("Send Data Failed", returnValue, "OK");
                             }
 
                             result = null;
@@ -574,7 +581,12 @@ namespace SyteTra.Core.ViewModels
                 _eventAggregator.GetEvent<TabBarButtonEvent>().Publish(_configService.Config.TabBarData[0]);
             }
 
-            _savingForm = false;
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+                _savingForm = false;
+            }
         }
 
         private FormError GetFormError(string errorCode)
