@@ -50,6 +50,18 @@ namespace Prism.Events
                 _subscriptions.Add(new Subscription(handler, threadOption));
         }
 
+        internal bool Contains(Delegate handler)
+        {
+            lock (_subscriptions)
+                return _subscriptions.Any(s => s.Matches(handler));
+        }
+
+        internal void Remove(Delegate handler)
+        {
+            lock (_subscriptions)
+                _subscriptions.RemoveAll(s => s.Matches(handler));
+        }
+
         /// <summary>Runs each live handler, through the given call, on the thread its subscription asked for.</summary>
         internal void Run<THandler>(Action<THandler> call) where THandler : Delegate
         {
@@ -84,6 +96,8 @@ namespace Prism.Events
 
             public WeakReference Target { get; }
 
+            public bool Matches(Delegate handler) => _method == handler.Method && Target?.Target == handler.Target;
+
             public ThreadOption ThreadOption { get; }
 
             /// <summary>The handler again, or null once its object has been collected.</summary>
@@ -115,6 +129,10 @@ namespace Prism.Events
         {
             Add(action, threadOption);
         }
+
+        public bool Contains(Action<TPayload> subscriber) => base.Contains(subscriber);
+
+        public void Unsubscribe(Action<TPayload> subscriber) => Remove(subscriber);
 
         public void Publish(TPayload payload)
         {

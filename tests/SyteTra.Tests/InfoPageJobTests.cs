@@ -185,7 +185,7 @@ namespace SyteTra.Tests
             run.Do("tap More");
             var count = Phone.HandedOut.Count;
             run.Do("select Agency Website", "wait 300", "select Facebook", "wait 300", "select Fishing Regulations", "wait 300");
-            Assert.Equal(new[] { "open " + Url("AGENCY_WEBSITE"), "open " + Url("FACEBOOK_ANDROID"), "open " + Url("FACEBOOK"), "open " + Url("FISHING_REGULATIONS") },
+            Assert.Equal(new[] { "open " + Url("AGENCY_WEBSITE"), "open " + Url("FACEBOOK_ANDROID"), "open " + Url("FISHING_REGULATIONS") },
                 Phone.HandedOut.Skip(count));
             Assert.Contains("== Connect", run.Do("select Social Media", "wait 300"));
             run.Do("back", "tap Home", "tap Hunting Info");
@@ -195,7 +195,7 @@ namespace SyteTra.Tests
         /// <summary>The first kind that matches wins: address, item action, social, named pages, browser, then navigation.</summary>
         [Theory]
         [InlineData("Site", "AGENCY_WEBSITE", "OpenUri", "SOCIAL", false, "AGENCY_WEBSITE")]
-        [InlineData("Site", "FACEBOOK", "HomePage", "SOCIAL", true, "FACEBOOK_ANDROID FACEBOOK")]
+        [InlineData("Site", "FACEBOOK", "HomePage", "SOCIAL", true, "FACEBOOK_ANDROID")]
         [InlineData("Wildlife Management Area Brochures", "chapter=FishingRegsPage", "HomePage", null, true, "HUNT_WMA_BROCHURES")]
         [InlineData("Regs", "chapter=FishingRegsPage", "HomePage", null, true, "FISHING_REGULATIONS")]
         public void ListItemKindsAreTriedInOrder(string name, string link, string type, string target, bool browser, string opened)

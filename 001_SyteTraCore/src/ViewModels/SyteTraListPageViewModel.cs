@@ -186,11 +186,7 @@ namespace SyteTra.Core.ViewModels
                             }
                             catch (Exception)
                             {
-                            }
-                            finally
-                            {
-                                // Runs in finally, so the web link is opened whether the app link
-                                // opened or threw.
+                                // The web link is opened only when the app link threw.
                                 Device.OpenUri(new Uri(link));
                             }
                         }
@@ -320,6 +316,15 @@ namespace SyteTra.Core.ViewModels
         public override void OnNavigatedTo(NavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
+            var buttonBarEvent = _eventAggregator.GetEvent<ButtonBarButtonEvent>();
+            if (!buttonBarEvent.Contains(OnButtonBarButtonEvent))
+                buttonBarEvent.Subscribe(OnButtonBarButtonEvent);
+        }
+
+        public override void OnNavigatedFrom(NavigationParameters parameters)
+        {
+            base.OnNavigatedFrom(parameters);
+            _eventAggregator.GetEvent<ButtonBarButtonEvent>().Unsubscribe(OnButtonBarButtonEvent);
         }
 
         #endregion
