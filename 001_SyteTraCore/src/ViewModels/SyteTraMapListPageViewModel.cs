@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Threading.Tasks;
 using SyteTra.Core.Events;
 using SyteTra.Core.Interfaces;
@@ -109,8 +110,8 @@ namespace SyteTra.Core.ViewModels
                 // Opening the maps link is sent back to the main thread.
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    string url = "https://maps.google.com/maps?q=" + MapPinVM.Latitude.ToString() + "%09" + MapPinVM.Longitude.ToString() + "&hl=en"
-                        + "&sll=" + MapPinVM.Latitude.ToString() + "," + MapPinVM.Longitude.ToString() + "&t=k&17z";
+                    string url = "https://maps.google.com/maps?q=" + MapPinVM.Latitude.ToString(CultureInfo.InvariantCulture) + "%09" + MapPinVM.Longitude.ToString(CultureInfo.InvariantCulture) + "&hl=en"
+                        + "&sll=" + MapPinVM.Latitude.ToString(CultureInfo.InvariantCulture) + "," + MapPinVM.Longitude.ToString(CultureInfo.InvariantCulture) + "&t=k&17z";
                     var uri = new Uri(url);
                     Device.OpenUri(uri);
                 });
