@@ -209,7 +209,7 @@ namespace SyteTra.Core.ViewModels
         /// Online, this reads locationModel.Location; offline, it uses DefaultPosition. Any
         /// exception shows the primary error message instead of propagating.
         /// </summary>
-        public void SetCurrentLocation()
+        public async void SetCurrentLocation()
         {
             try
             {
@@ -218,7 +218,7 @@ namespace SyteTra.Core.ViewModels
                 if (CrossConnectivity.Current.IsConnected)
                 {
                     _logService.LogDebug(LOG_SOURCE, "User has internet connection");
-                    GetInitialLocation();
+                    await locationModel.GetLocation();
                     pos = locationModel.Location;
                 } else
                 {
@@ -248,6 +248,8 @@ namespace SyteTra.Core.ViewModels
         {
 
 
+            try
+            {
             bool hasPermission = await GetLocationPermission();
             if (hasPermission)
             {
@@ -260,6 +262,11 @@ namespace SyteTra.Core.ViewModels
                     setPin();
                 });
 
+            }
+            }
+            catch (Exception)
+            {
+                ShowPrimaryErrorMessage();
             }
         }
 
