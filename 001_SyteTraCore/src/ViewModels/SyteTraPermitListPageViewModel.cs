@@ -301,11 +301,21 @@ namespace SyteTra.Core.ViewModels
             // The loading overlay stays up through both the server sync and the local reload.
             UserDialogs.Instance.ShowLoading("Syncing Permits...");
 
-            await this._permitService.SyncCustomerPermits(this.CustomerId);
+            try
+            {
+                await this._permitService.SyncCustomerPermits(this.CustomerId);
 
-            await this.GetStoredPermits();
-
-            UserDialogs.Instance.HideLoading();
+                await this.GetStoredPermits();
+            }
+            catch (Exception ex)
+            {
+                this._logService.Track(LOG_SOURCE, $" Sync Permits error: {ex.Message}");
+                return;
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
 
             // Published after the local reload so other subscribers also pick up the synced
             // permits; this page's own subscription reloads once more.
