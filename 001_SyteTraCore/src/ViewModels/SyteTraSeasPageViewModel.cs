@@ -88,7 +88,25 @@ namespace SyteTra.Core.ViewModels {
                 var task = Task.Run(async () => {
                     // Assigning a new collection through the setter raises the Items change
                     // notification, so the map gets the whole list in one update.
-                    Items = new ObservableCollection<ILocationViewModel>(await GetSeaStationData());
+                    // Both outcomes are shown on the main thread, as the bound page reads them there.
+                    try {
+                        var items = await GetSeaStationData();
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Items = new ObservableCollection<ILocationViewModel>(items));
+                    } catch (Exception ex) {
+                        _logService.Track(LOG_SOURCE, "Seas Page load failed: " + ex.Message, null);
+
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
+                            FullPageMessageTitle = "Unable to Load Data";
+                            FullPageMessageText = "Sorry, the station data could not be loaded.";
+                            FullPageMessageButtonText = "OK";
+                            FullPageMessageButtonCommand = new DelegateCommand(async () => {
+                                ShowingFullPageMessage = false;
+                                await _navigationService.GoBackAsync();
+                            });
+
+                            ShowingFullPageMessage = true;
+                        });
+                    }
                     return Items;
                 });
             } else {
