@@ -292,6 +292,10 @@ namespace SyteTra.Core.ViewModels
 			SunMoonSwitchCommand = new DelegateCommand(() =>
 			{
 				ShowingSunrise = !ShowingSunrise;
+				if (!ShowingSunrise && SelectedData != null)
+				{
+					GetPhaseFromData(SelectedData);
+				}
 			});
 
 			ChangeLocationCommand = new DelegateCommand(OnChangeLocationCommand);
@@ -397,7 +401,7 @@ namespace SyteTra.Core.ViewModels
 		{
 			// Empty or blank input cancels the edit: the panel is toggled shut and the field is
 			// reset to the current city name, or null if nothing is loaded.
-			if (string.IsNullOrEmpty(LocationUpdateValue.Trim()))
+			if (string.IsNullOrEmpty(LocationUpdateValue?.Trim()))
 			{
 				OnChangeLocationCommand();
 				LocationUpdateValue = SelectedData?.CityStateString;
@@ -450,8 +454,6 @@ namespace SyteTra.Core.ViewModels
 
 						if (userPosition.Latitude >= bottom && userPosition.Latitude <= top && userPosition.Longitude >= left && userPosition.Longitude <= right)
 						{
-							String currentCity = SelectedData.CityStateString;
-
 							_logService.Track(LOG_SOURCE, "Called OnChangeLocationCommand", null);
 							if (!IsBusy)
 							{
@@ -922,6 +924,7 @@ namespace SyteTra.Core.ViewModels
 		private void GetPhaseFromData(FeedingTimesObject data)
 		{
 			// Display the Moon Phases.
+			PhaseFileName = data.MoonPhaseText;
 			switch (data.MoonPhaseText)
 			{
 				// Two source spellings give the same display text: "waxing_quarter" and
@@ -980,7 +983,7 @@ namespace SyteTra.Core.ViewModels
 					PhaseText = "Full Moon";
 					break;
 			}
-			PhaseFileName = "SyteTra.Core.Resources." + data.MoonPhaseText;
+			PhaseFileName = "SyteTra.Core.Resources." + PhaseFileName;
 		}
 	}
 }
