@@ -82,12 +82,12 @@ namespace SyteTra.Core.ViewModels
 			// Items stays null.
 			if (CrossConnectivity.Current.IsConnected)
 			{
-				// Loading runs off the constructor, so Items is set later, from a pool thread,
+				// Loading runs off the constructor, so Items is set later, on the main thread,
 				// once parsing finishes.
 				Task.Run(async () =>
 				{
 					var items = await GetTideStationData();
-					Items = new ObservableCollection<ILocationViewModel>(items);
+					Xamarin.Forms.Device.BeginInvokeOnMainThread(() => Items = new ObservableCollection<ILocationViewModel>(items));
 				});
 			}
 			else
