@@ -119,7 +119,9 @@ namespace SyteTra.Tests
             Assert.Contains("Recently Spotted", stop);
             Assert.Contains("- Peregrine Falcon |", stop);
             Assert.Contains("- Merlin |", stop);
-            run.Do("tap Peregrine Falcon", "back", "select Kiptopeke", "wait 500");
+            run.Do("tap Peregrine Falcon", "back");
+            Assert.Equal(5, run.Do("tap Map").Split("pin: ").Length - 1); // the kept map gets its stops once
+            run.Do("tap List", "select Kiptopeke", "wait 500");
             var mine = run.Do("pick 1 My Trail Checklist");
             Assert.Contains("- Peregrine Falcon |", mine);
             Assert.DoesNotContain("Merlin", mine);

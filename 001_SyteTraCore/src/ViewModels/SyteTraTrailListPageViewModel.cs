@@ -395,6 +395,7 @@ namespace SyteTra.Core.ViewModels
 			{
 				Map = new CustomMap();
 			}
+			Map.Pins.Clear();
 
 			var totalLat = (double)0;
 			var totalLong = (double)0;
