@@ -9,6 +9,7 @@ using Prism.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using UIKit;
@@ -475,6 +476,9 @@ namespace SyteTra.Core.ViewModels
             SortByValues = new ObservableCollection<string>(BirdData.GetSortList());
 
             // Subscribe to events.
+            MessagingCenter.Unsubscribe<TrailSpecies, string>(this, "ClickedMoreInformation");
+            MessagingCenter.Unsubscribe<TaxonomyListItem, TrailSpecies>(this, "ClickedSpecies");
+            MessagingCenter.Unsubscribe<BirdTrailConfig, Boolean>(this, "SelectedEbird");
             MessagingCenter.Subscribe<TrailSpecies, string>(this, "ClickedMoreInformation", (sender, arg) =>
             {
                 string destinationurl = arg;
@@ -730,12 +734,12 @@ namespace SyteTra.Core.ViewModels
 
             var direction = "http://maps.apple.com/?daddr=";
             // Latitude and longitude are joined by an encoded space as the destination address.
-            direction += latitude.ToString() + "%20" + longitude.ToString();
+            direction += latitude.ToString(CultureInfo.InvariantCulture) + "%20" + longitude.ToString(CultureInfo.InvariantCulture);
             // Android opens a Google Maps web link. Every other platform goes through UIKit, so
             // this branch assumes iOS.
             if (Device.RuntimePlatform == "Android")
             {
-                var url = "http://maps.google.com/?daddr=" + latitude.ToString() + "%20" + longitude.ToString();
+                var url = "http://maps.google.com/?daddr=" + latitude.ToString(CultureInfo.InvariantCulture) + "%20" + longitude.ToString(CultureInfo.InvariantCulture);
                 Device.OpenUri(new Uri(url));
             }
             else
