@@ -255,6 +255,7 @@ namespace SyteTra.Core.ViewModels
         private bool _showExitButton = false;
         private bool _enableTabBar = true;
         private IConfigService configService;
+        private KeyboardProxy _keyboardProxy;
         #endregion
 
         #region Constructor
@@ -278,8 +279,9 @@ namespace SyteTra.Core.ViewModels
 
             // KeyboardService is static and shared by all pages. Each instance adds its own pair
             // of handlers.
-            Forms9Patch.KeyboardService.Shown += KeyboardService_Shown;
-            Forms9Patch.KeyboardService.Hidden += KeyboardService_Hidden;
+            _keyboardProxy = new KeyboardProxy(this);
+            Forms9Patch.KeyboardService.Shown += _keyboardProxy.OnShown;
+            Forms9Patch.KeyboardService.Hidden += _keyboardProxy.OnHidden;
         }
 
         /// <summary>
@@ -287,8 +289,30 @@ namespace SyteTra.Core.ViewModels
         /// </summary>
         ~ViewModelBase()
         {
-            Forms9Patch.KeyboardService.Shown -= KeyboardService_Shown;
-            Forms9Patch.KeyboardService.Hidden -= KeyboardService_Hidden;
+            Forms9Patch.KeyboardService.Shown -= _keyboardProxy.OnShown;
+            Forms9Patch.KeyboardService.Hidden -= _keyboardProxy.OnHidden;
+        }
+
+        private sealed class KeyboardProxy
+        {
+            private readonly WeakReference<ViewModelBase> _owner;
+
+            public KeyboardProxy(ViewModelBase owner)
+            {
+                _owner = new WeakReference<ViewModelBase>(owner);
+            }
+
+            public void OnShown(object sender, EventArgs e)
+            {
+                ViewModelBase owner;
+                if (_owner.TryGetTarget(out owner)) owner.KeyboardService_Shown(sender, e);
+            }
+
+            public void OnHidden(object sender, EventArgs e)
+            {
+                ViewModelBase owner;
+                if (_owner.TryGetTarget(out owner)) owner.KeyboardService_Hidden(sender, e);
+            }
         }
         #endregion
 
