@@ -61,8 +61,10 @@ namespace TalteDor.Droid
             var firebaseAnalyticsService = DependencyService.Get<IFirebaseAnalyticsService>();
             // The null-conditional calls skip the test event when no analytics service is
             // registered.
+#if DEBUG
             firebaseAnalyticsService?.SendEvent("1");
             firebaseAnalyticsService?.SetUserId("123");
+#endif
         }
     }
 }
