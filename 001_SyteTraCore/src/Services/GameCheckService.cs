@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -593,11 +594,11 @@ namespace SyteTra.Core.Services
                                     // parse, its key stays removed.
                                     data.Remove("Latitude");
                                     data.Remove("Longitude");
-                                    if (double.TryParse(coords[0], out var lat))
+                                    if (double.TryParse(coords[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat))
                                     {
                                         data.Add("Latitude", lat);
                                     }
-                                    if (double.TryParse(coords[1], out var lng))
+                                    if (double.TryParse(coords[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lng))
                                     {
                                         data.Add("Longitude", lng);
                                     }

@@ -9,6 +9,7 @@ using Prism.Services;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -1469,9 +1470,9 @@ namespace SyteTra.Core.ViewModels
 		        {
                     _logService.Track(LOG_SOURCE, "Received GPS Coordinates");
 			        GPSCoordinates = (Position)parameters["GPSCoordinates"];
-			        // Each part is rounded to three places and formatted in the current culture,
+			        // Each part is rounded to three places and formatted in the invariant culture,
 			        // e.g. 38.12345 and -84.98765 become "38.123,-84.98765" → "38.123,-84.988".
-			        GPSCoordinatesString = Math.Round(GPSCoordinates.Latitude, 3).ToString() + "," + Math.Round(GPSCoordinates.Longitude, 3).ToString();
+			        GPSCoordinatesString = Math.Round(GPSCoordinates.Latitude, 3).ToString(CultureInfo.InvariantCulture) + "," + Math.Round(GPSCoordinates.Longitude, 3).ToString(CultureInfo.InvariantCulture);
                     
 			        // The answer is written onto the shared Question object from
 			        // AppConfig.CWDQuestions, since WrapQuestions wraps those instances without
