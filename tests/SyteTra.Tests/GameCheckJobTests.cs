@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SyteTra.Tests
 {
-    /// <summary>Issue 13: harvest reports, tags and config-driven forms in TalteDor, with Jane Sample's licence stored.</summary>
+    /// <summary>Harvest reports, tags and config-driven forms in TalteDor, with Jane Sample's licence stored.</summary>
     [Collection("Phone")]
     public class GameCheckJobTests
     {

@@ -14,7 +14,7 @@ using Phone = PhoneState.Phone;
 
 namespace SyteTra.Tests
 {
-    /// <summary>Issue 14: the information pages (tides, seas, sun and moon, feeding times, maps, trails, web, social, list).</summary>
+    /// <summary>The information pages (tides, seas, sun and moon, feeding times, maps, trails, web, social, list).</summary>
     [Collection("Phone")]
     public class InfoPageJobTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SyteTra.Tests
 {
-    /// <summary>Issue 12: licence, permit, account, barcode, search, mentor and biometric jobs.</summary>
+    /// <summary>Licence, permit, account, barcode, search, mentor and biometric jobs.</summary>
     [Collection("Phone")]
     public class LicenceJobTests
     {
