@@ -528,11 +528,10 @@ namespace Servers
             return path == null ? ((string, DateTime)?)null : (File.ReadAllText(path), File.GetLastWriteTimeUtc(path));
         }
 
-        /// <summary>Each NNN_App folder's src/Data/App.json.</summary>
+        /// <summary>Each App folder's src/Data/App.json.</summary>
         IEnumerable<(string App, string Path)> AppFiles() => root == null ? Enumerable.Empty<(string, string)>() :
-            Directory.GetDirectories(root).Select(d => (Dir: d, Name: Path.GetFileName(d))).Where(x => x.Name.Contains('_'))
-                .Select(x => { var a = x.Name.Substring(x.Name.IndexOf('_') + 1); return (a, Path.Combine(x.Dir, "src", "Data", a + ".json")); })
-                .Where(f => File.Exists(f.Item2));
+            Directory.GetDirectories(root).Select(d => (App: Path.GetFileName(d), Path: Path.Combine(d, "src", "Data", Path.GetFileName(d) + ".json")))
+                .Where(f => File.Exists(f.Path));
 
         List<JsonObject> Configs()
         {

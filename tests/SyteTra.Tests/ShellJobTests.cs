@@ -29,7 +29,7 @@ namespace SyteTra.Tests
             var dir = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "SyteTra.sln")))
                 dir = Path.GetDirectoryName(dir);
-            var folder = app == "TalteDor" ? "005_TalteDor" : "004_CyroRex";
+            var folder = app == "TalteDor" ? "TalteDor" : "CyroRex";
             var json = File.ReadAllText(Path.Combine(dir, folder, "src", "Data", app + ".json"));
             Assert.Contains(from, json);
             AppRun.PostToServer("/admin/config/" + app + "/" + mode, json.Replace(from, to));
