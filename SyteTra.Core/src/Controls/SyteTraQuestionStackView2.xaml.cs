@@ -58,11 +58,11 @@ namespace SyteTra.Core.Controls
 		{
             // This re-points the shared stack at the control whose ItemsSource just changed.
             TheStack = (SyteTraQuestionStackView2)bindable;
-			var incc = newValue as INotifyCollectionChanged;
-            if (incc != null)
+			var notifyCollection = newValue as INotifyCollectionChanged;
+            if (notifyCollection != null)
             {
 				// Any add, remove or move rebuilds the whole grid and re-runs visibility.
-				incc.CollectionChanged += (a, b) => { LoadItems(bindable); };
+				notifyCollection.CollectionChanged += (a, b) => { LoadItems(bindable); };
 			}
             else
             {

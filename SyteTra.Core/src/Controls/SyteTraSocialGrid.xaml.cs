@@ -86,34 +86,34 @@ namespace SyteTra.Core.Controls
 
         static void LoadItemsAndSetSelected(BindableObject bindable)
         {
-            var cgrid = ((SyteTraSocialGrid)bindable);
-            if (cgrid.ItemsSource == null)
+            var control = ((SyteTraSocialGrid)bindable);
+            if (control.ItemsSource == null)
                 return;
 
             // Clearing also drops the columns declared in XAML. They are re-added below.
-            cgrid.SocialGrid.Children.Clear();
-            cgrid.SocialGrid.RowDefinitions.Clear();
-            cgrid.SocialGrid.ColumnDefinitions.Clear();
+            control.SocialGrid.Children.Clear();
+            control.SocialGrid.RowDefinitions.Clear();
+            control.SocialGrid.ColumnDefinitions.Clear();
 
             // Five items give ceil(5 / 2) = 3 rows. An empty list gives none.
-            double numRows = Math.Ceiling((double)cgrid.ItemsSource.Count / _maxColumns);
+            double numRows = Math.Ceiling((double)control.ItemsSource.Count / _maxColumns);
 
             for (int i = 0; i < numRows; i++)
-                cgrid.SocialGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                control.SocialGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
             for (int i = 0; i < _maxColumns; i++)
-                cgrid.SocialGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
+                control.SocialGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-            for (int i = 0; i < cgrid.ItemsSource.Count; i++)
+            for (int i = 0; i < control.ItemsSource.Count; i++)
             {
                 var sb = new SyteTraSocialButton();
                 // Every item must be a SocialItem, or the cast throws.
-                sb.BindingContext = new ButtonHelper { Item = ((SocialItem)cgrid.ItemsSource[i]), ButtonCommand = ButtonCommand };
+                sb.BindingContext = new ButtonHelper { Item = ((SocialItem)control.ItemsSource[i]), ButtonCommand = ButtonCommand };
                 // With two columns, items 0, 1 and 2 land at (column 0, row 0), (column 1, row 0)
                 // and (column 0, row 1).
                 var xIndex = (i + 1) % _maxColumns;
                 int yIndex = i / _maxColumns;
-                cgrid.SocialGrid.Children.Add(sb, _maxColumns - 1 - xIndex, yIndex);
+                control.SocialGrid.Children.Add(sb, _maxColumns - 1 - xIndex, yIndex);
             }
         }
 

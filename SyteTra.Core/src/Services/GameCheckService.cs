@@ -736,7 +736,7 @@ namespace SyteTra.Core.Services
                     var onlineGcRecords = new GameCheckRecord();
 
                     // records from the customer
-                    var onlineredone = new ObservableCollection<GameCheckRecord>();
+                    var onlineRecords = new ObservableCollection<GameCheckRecord>();
 
                     // for each record returned
                     foreach (var gameCheck in onlinegc.HarvestRecords)
@@ -819,7 +819,7 @@ namespace SyteTra.Core.Services
                         onlineGcRecords.Data.Answers = gameCheck.Answers;
 
                         // add this record to the list of API gchecks
-                        onlineredone.Add(onlineGcRecords);
+                        onlineRecords.Add(onlineGcRecords);
                     }
 
 
@@ -836,7 +836,7 @@ namespace SyteTra.Core.Services
                         }
                     }
 
-                    foreach (var item in onlineredone)
+                    foreach (var item in onlineRecords)
                     {
                         orderedResults.Add(item);
                     }

@@ -225,9 +225,9 @@ namespace SyteTra.Core.Services
                     return retObject.ToObject<CustomerPermit>();
                 }
             }
-            catch (Exception auwe)
+            catch (Exception ex)
             {
-                _logService.LogHigh("GETPERMITS", auwe.Message, auwe);
+                _logService.LogHigh("GETPERMITS", ex.Message, ex);
             }
 
             return null;

@@ -178,12 +178,12 @@ namespace SyteTra.Core.Utilities
         public async Task<EbirdResponse> MakeEbirdWebRequest(string url, double lat, double lng, string trailstopname, string auth, int maxResults = 15)
         {
             JsonSerializer serializer = new JsonSerializer();
-            string astring = lat.ToString(CultureInfo.InvariantCulture);
-            string bstring = lng.ToString(CultureInfo.InvariantCulture);
-            string cstring = maxResults.ToString();
+            string latText = lat.ToString(CultureInfo.InvariantCulture);
+            string lngText = lng.ToString(CultureInfo.InvariantCulture);
+            string maxResultsText = maxResults.ToString();
             // For example, url ".../recent" with lat 47.6, lng -122.3 and maxResults 15 becomes
             // ".../recent/?lat=47.6&lng=-122.3&maxResults=15".
-            url = url + "/?lat=" + astring + "&lng=" + bstring + "&maxResults=" + cstring;
+            url = url + "/?lat=" + latText + "&lng=" + lngText + "&maxResults=" + maxResultsText;
 
             using (var client = new HttpClient())
             {

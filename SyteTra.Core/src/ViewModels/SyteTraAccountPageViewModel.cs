@@ -410,7 +410,6 @@ namespace SyteTra.Core.ViewModels
                                     CrossSettings.Current.AddOrUpdateValue("BiometricToken", jsonToSave);
 
 
-                                    var blah = JsonConvert.DeserializeObject<BiometricsModel>(CrossSettings.Current.GetValueOrDefault("BiometricToken", "", null));
 
 
                                     _biometricsService.SetUserToken(biometricToSave);
@@ -452,7 +451,6 @@ namespace SyteTra.Core.ViewModels
                                     CrossSettings.Current.AddOrUpdateValue("BiometricToken", jsonToSave);
 
 
-                                    var blah = JsonConvert.DeserializeObject<BiometricsModel>(CrossSettings.Current.GetValueOrDefault("BiometricToken", "", null));
 
 
                                     _biometricsService.SetUserToken(biometricToSave);

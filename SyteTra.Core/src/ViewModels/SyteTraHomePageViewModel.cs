@@ -1,4 +1,4 @@
-#region ccc
+#region Using
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -30,7 +30,7 @@ namespace SyteTra.Core.ViewModels
     /// </summary>
     public class SyteTraHomePageViewModel : LocationViewModelBase
     {
-        #region cc
+        #region Members
         #region Properties
         PageConfig _config;
         public PageConfig Config

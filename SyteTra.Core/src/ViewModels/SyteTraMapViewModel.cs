@@ -349,7 +349,7 @@ namespace SyteTra.Core.ViewModels
         }
 
 
-        private void die()
+        private void ClearPin()
         {
             setPin(default(Position));
         }

@@ -1,4 +1,4 @@
-#region cc
+#region Using
 using System;
 using System.Collections.Generic;
 using Prism.Events;
@@ -19,7 +19,7 @@ namespace SyteTra.Core.ViewModels
     /// </summary>
     public class SyteTraSocialMediaPageViewModel : ViewModelBase
     {
-        #region cc
+        #region Members
 
         #region Properties
         List<SocialItem> _items;

@@ -69,7 +69,7 @@ namespace SyteTra.Core.Views
 
         private object LoadLicenseTemplate() => CreateLicenseTemplate().CreateContent();
 
-        private object LoadWaterfowlBlindTemplate() => new dn().LoadDataTemplate();
+        private object LoadWaterfowlBlindTemplate() => new WaterfowlBlindTemplate().LoadDataTemplate();
 
         protected override void OnSizeAllocated(double width, double height)
         {
@@ -511,7 +511,7 @@ namespace SyteTra.Core.Views
             return null;
         }
 
-		private sealed partial class dn
+		private sealed partial class WaterfowlBlindTemplate
 		{
 			/// <summary>
 			/// Builds one list cell per permit; every label binds to the cell's BindingContext, so
