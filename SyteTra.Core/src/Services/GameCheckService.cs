@@ -423,7 +423,7 @@ namespace SyteTra.Core.Services
             if (result != null)
             {
                 // Only HasAvailableForm from the response is used.
-                return ((JToken)JObject.FromObject(result)).ToObject<GamecheckFormAvailableResult>().HasAvailableForm;
+                return JObject.FromObject(result).ToObject<GamecheckFormAvailableResult>().HasAvailableForm;
             }
 
             return true; //Need to set this to true so we can display the button
@@ -517,7 +517,7 @@ namespace SyteTra.Core.Services
                         case QuestionType.Dropdown:
                             if (question.Answer != null)
                             {
-                                var answer = ((JToken)JObject.FromObject(question.Answer)).ToObject<DropdownOption>();
+                                var answer = JObject.FromObject(question.Answer).ToObject<DropdownOption>();
                                 if (answer != null)
                                 {
                                     // if the answer id is a numeric and there is a dtoname
@@ -570,7 +570,7 @@ namespace SyteTra.Core.Services
 
                             break;
                         case QuestionType.YesNo:
-                            var yesno = ((JToken)JObject.FromObject(question.Answer)).ToObject<DropdownOption>();
+                            var yesno = JObject.FromObject(question.Answer).ToObject<DropdownOption>();
                             if (yesno != null && int.TryParse(yesno.Id, out var yesnoId))
                             {
                                 // Same mapping as boolean dropdowns: option id 1 is true and any
@@ -646,7 +646,7 @@ namespace SyteTra.Core.Services
 
                 if (result != null)
                 {
-                    var r = ((JToken)JObject.FromObject(result)).ToObject<GameCheckResult>();
+                    var r = JObject.FromObject(result).ToObject<GameCheckResult>();
                     if (r?.ErrorCode == 0)
                     {
                         return r;
@@ -730,7 +730,7 @@ namespace SyteTra.Core.Services
                     var result = await web.MakeWebRequest(_configService.Config.GetUrl("GETONLINEGAMECHECK"), jsonstring,
                         _configService.Config.AuthString);
 
-                    var onlinegc = ((JToken) JObject.FromObject(result)).ToObject<OnlineGameCheck>();
+                    var onlinegc = JObject.FromObject(result).ToObject<OnlineGameCheck>();
 
                     // records from the API
                     var onlineGcRecords = new GameCheckRecord();
@@ -900,7 +900,7 @@ namespace SyteTra.Core.Services
                     var result = web.MakeWebRequest(url, auth: _configService.Config.AuthString).Result;
                     if (result != null)
                     {
-                        var counties = ((JToken)JObject.FromObject(result)).ToObject<GameCheckCwdCounties>();
+                        var counties = JObject.FromObject(result).ToObject<GameCheckCwdCounties>();
                         var serializedItem = result.ToString();
                         DependencyService.Get<IFileService>().SaveFile(this.cwdCountiesFileName, serializedItem);
                         return counties;
@@ -940,7 +940,7 @@ namespace SyteTra.Core.Services
                     DependencyService.Get<IFileService>().SaveFile(this.harvestsamplelocations, serializedItem);
                     if (result != null)
                     {
-                        var locations = ((JToken) JObject.FromObject(result)).ToObject<DropDownLocations>();
+                        var locations = JObject.FromObject(result).ToObject<DropDownLocations>();
                         return locations;
                     }
 

@@ -167,7 +167,7 @@ namespace SyteTra.Core.Services
                                 jsonObject = _jsonSerializer.Deserialize(reader);
                             }
 
-                            _logService.LogDebug(LOG_SOURCE, $"Realm Decode()");
+                            _logService.LogDebug(LOG_SOURCE, "Realm Decode()");
 
                             // The untyped Deserialize gives a JToken, converted here to
                             // CustomerList. A body that is not a JSON object throws and ends in

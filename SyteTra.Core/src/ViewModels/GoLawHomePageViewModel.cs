@@ -593,7 +593,7 @@ namespace SyteTra.Core.ViewModels
 
         async Task UpdateRealmDB() 
 		{
-            using (var p = UserDialogs.Instance.Loading($"Syncing Offline Data...", null, null, true, null))
+            using (var p = UserDialogs.Instance.Loading("Syncing Offline Data...", null, null, true, null))
             {
                 if (await _realmServices.UpdateRealmDB(LastUpdated))
                 {

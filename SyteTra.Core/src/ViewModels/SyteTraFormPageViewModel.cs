@@ -494,11 +494,6 @@ namespace SyteTra.Core.ViewModels
                             else
                             {
                                 var customerInfo = result.ToObject<CustomerInformation>();
-                                try
-                                {
-                                    var test = customerInfo.Customers[0].CustomerId.ToString();
-                                }
-                                catch { }
                                 var parameters = new NavigationParameters();
                                 parameters.Add("lookupResult", customerInfo);
                                 // The lookup result is handed back to the previous page as the

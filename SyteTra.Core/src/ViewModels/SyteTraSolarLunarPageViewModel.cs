@@ -302,7 +302,7 @@ namespace SyteTra.Core.ViewModels
 
 			FullPageMessageButtonCommand = new DelegateCommand(OnNoConnectivityOkCommand);
 
-			_logService.Track(LOG_SOURCE, $"Solar/Lunar Times Page", null);
+			_logService.Track(LOG_SOURCE, "Solar/Lunar Times Page", null);
 
 			MessagingCenter.Subscribe<IGeoLocation, Position>(this, "LocationChanged", async (sender, args) =>
 			{

@@ -397,12 +397,11 @@ namespace SyteTra.Core.ViewModels
 			}
 			Map.Pins.Clear();
 
-			var totalLat = (double)0;
-			var totalLong = (double)0;
+			var totalLat = 0d;
+			var totalLong = 0d;
 
 			foreach (TrailStops stop in BirdStops)
 			{
-				var tmpData = stop.LongDescription;
 				var pin = new CustomPin()
 				{
 					Position = new Xamarin.Forms.Maps.Position(stop.Latitude, stop.Longitude),

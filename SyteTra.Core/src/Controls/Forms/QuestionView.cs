@@ -31,7 +31,7 @@ namespace SyteTra.Core.Controls.Forms
         {
             // Null values are not reassigned; an equal value returns early in the setter.
             if (newValue != oldValue && newValue != null)
-                (bindable as QuestionView).ParentContext = (object)newValue;
+                (bindable as QuestionView).ParentContext = newValue;
         }
     }
 }

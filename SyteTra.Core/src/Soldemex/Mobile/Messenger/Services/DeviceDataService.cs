@@ -65,7 +65,7 @@ namespace Soldemex.Mobile.Messenger.Services
 			}
 			catch (Exception ex)
 			{
-				LogService.LogHigh(LogSource, $"Exception", ex);
+				LogService.LogHigh(LogSource, "Exception", ex);
 			}
 
 			return deviceFingerprint;
