@@ -15,13 +15,12 @@ namespace SyteTra.Core.Controls
     public partial class SyteTraQuestionStackView : ContentView
     {
         /// <summary>
-        /// These four members are static, so every instance of this control shares them. TheStack
+        /// These three members are static, so every instance of this control shares them. TheStack
         /// holds the most recently constructed or rebound instance, Questions holds the collection
         /// most recently loaded or answered in, and RefreshItems reads only that Questions.
         /// </summary>
         private static SyteTraQuestionStackView TheStack { get; set; }
         private static ObservableCollection<QuestionHelper> Questions { get; set; }
-        private static DelegateCommand AnswerChangedCommand { get; set; }
         private static DelegateCommand<object> InfoButtonCommand { get; set; }
 
         /// <summary>
@@ -44,9 +43,8 @@ namespace SyteTra.Core.Controls
         {
             InitializeComponent();
 
-            // Each construction replaces the shared commands. Questions loaded afterwards receive
+            // Each construction replaces the shared info command. Questions loaded afterwards receive
             // the newest info command.
-            AnswerChangedCommand = new DelegateCommand(OnAnswerChangedCommand);
             InfoButtonCommand = new DelegateCommand<object>(OnInfoButtonCommand);
 
             TheStack = this;
@@ -121,11 +119,6 @@ namespace SyteTra.Core.Controls
             }
         }
 
-        static void OnAnswerChangedCommand()
-        {
-            RefreshItems();
-        }
-
         void OnInfoButtonCommand(object obj)
         {
             // Arguments that are not a QuestionHelper are ignored. ButtonLink must be an absolute
@@ -181,7 +174,7 @@ namespace SyteTra.Core.Controls
                                 view.ItemsSource[i].Question.Answer = view.ItemsSource[i].Question.Options.FirstOrDefault(o => o.Id == view.ItemsSource[i].Question.Default);
                             }
 
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             var item = new QuestionDropdownPickerView { BindingContext = view.ItemsSource[i] };
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -189,7 +182,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.Number:
                         {
                             var item = new QuestionNumberView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -197,7 +190,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.Text:
                         {
                             var item = new QuestionTextView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -205,7 +198,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.InfoOnly:
                         {
                             var item = new QuestionInfoView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -213,7 +206,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.SingleImage:
                         {
                             var item = new QuestionSingleImageView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -221,7 +214,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.County:
                         {
                             var item = new QuestionCountyView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -229,7 +222,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.LandType:
                         {
                             var item = new QuestionLandTypeView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -237,7 +230,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.WMA:
                         {
                             var item = new QuestionWMAView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -251,7 +244,7 @@ namespace SyteTra.Core.Controls
                                 view.ItemsSource[i].Question.Answer = CoreApp.Config.States.FirstOrDefault(o => o.Abbreviation == view.ItemsSource[i].Question.Default);
                             }
 
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             var item = new QuestionStateView { BindingContext = view.ItemsSource[i] };
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -259,7 +252,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.Address:
                         {
                             var item = new QuestionAddressView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
 
                             // An empty FormsAddress is set only when there is no address answer
                             // yet, so an entered address survives a rebuild.
@@ -276,7 +269,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.License:
                         {
                             var item = new QuestionLicenseView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             item.ParentContext = TheStack.BindingContext;
                             view.questionGrid.Children.Add(item, 0, i);
@@ -285,7 +278,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.GPSCoordinates:
                         {
                             var item = new QuestionGPSCoordinates();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -293,7 +286,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.Photo:
                         {
                             var item = new QuestionPhoto();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             item.BindingContext = view.ItemsSource[i];
                             view.questionGrid.Children.Add(item, 0, i);
                             break;
@@ -301,7 +294,7 @@ namespace SyteTra.Core.Controls
                     case QuestionType.Date:
                         {
                             var item = new QuestionDateView();
-                            view.ItemsSource[i].ChangedCommand = AnswerChangedCommand;
+                            view.ItemsSource[i].ChangedCommand = changedCommand;
                             try
                             {
                                 // The date answer is set to DateTime.MinValue only when it holds no
@@ -315,8 +308,6 @@ namespace SyteTra.Core.Controls
                             break;
                         }
                 }
-
-                view.ItemsSource[i].ChangedCommand = changedCommand;
             }
 
             // Runs after all rows exist so that hiding a question collapses a row that is already
