@@ -50,12 +50,6 @@ namespace Prism.Events
                 _subscriptions.Add(new Subscription(handler, threadOption));
         }
 
-        internal bool Contains(Delegate handler)
-        {
-            lock (_subscriptions)
-                return _subscriptions.Any(s => s.Matches(handler));
-        }
-
         internal void Remove(Delegate handler)
         {
             lock (_subscriptions)
@@ -129,8 +123,6 @@ namespace Prism.Events
         {
             Add(action, threadOption);
         }
-
-        public bool Contains(Action<TPayload> subscriber) => base.Contains(subscriber);
 
         public void Unsubscribe(Action<TPayload> subscriber) => Remove(subscriber);
 

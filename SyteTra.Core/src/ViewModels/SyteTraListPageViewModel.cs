@@ -317,8 +317,8 @@ namespace SyteTra.Core.ViewModels
         {
             base.OnNavigatedTo(parameters);
             var buttonBarEvent = _eventAggregator.GetEvent<ButtonBarButtonEvent>();
-            if (!buttonBarEvent.Contains(OnButtonBarButtonEvent))
-                buttonBarEvent.Subscribe(OnButtonBarButtonEvent);
+            buttonBarEvent.Unsubscribe(OnButtonBarButtonEvent);
+            buttonBarEvent.Subscribe(OnButtonBarButtonEvent);
         }
 
         public override void OnNavigatedFrom(NavigationParameters parameters)
