@@ -396,8 +396,8 @@ namespace SyteTra.Core.ViewModels
         private async Task SaveForm()
         {
             // Re-entry guard: a second tap while a save is still awaiting the server returns at
-            // once, so one form is never submitted twice. Every early exit below must clear the
-            // flag again, as the validation failure does.
+            // once, so one form is never submitted twice. The finally below clears the flag on
+            // every way out.
             if (_savingForm)
                 return;
             _savingForm = true;
@@ -406,7 +406,6 @@ namespace SyteTra.Core.ViewModels
             {
             if (!ValidateData())
             {
-                _savingForm = false;
                 return;
             }
 
