@@ -225,7 +225,7 @@ namespace SyteTra.Core.Utilities
             // applies right now rather than on any other day of the table.
             var offset = DateTimeZoneProviders.Tzdb[result].GetUtcOffset(Instant.FromUtc(year, month, day, hour, minute));
 
-            var offsetInhours = (int)offset.ToTimeSpan().TotalHours;
+            var offsetInhours = offset.Seconds / 3600;
             return offsetInhours;
         }
 
