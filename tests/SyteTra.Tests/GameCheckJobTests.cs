@@ -104,7 +104,7 @@ namespace SyteTra.Tests
         public void PrimaryHuntersOpenTagOpensTheHarvestReportPage()
         {
             using var run = Licensed();
-            run.Do("tap Hunting Info", "tap Primary Hunter Tags", "select Deadline: 03/14/2027");
+            run.Do("tap Hunting Info", "tap Primary Hunter Tags", "select Deadline: " + System.DateTime.Today.AddDays(91).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture));
             Assert.Contains("== Harvest Report", run.Screen);
             Assert.Contains("GAMECHECKPASSTHROUGH?licensenumber=2024000103&customerid=100001", run.Screen);
         }
