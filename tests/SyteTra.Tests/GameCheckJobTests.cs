@@ -68,6 +68,7 @@ namespace SyteTra.Tests
             run.Do("offline", "tap Report a Harvest", "type 1 3", "tap Lookup", "pick 4 Doe", "pick 5 Archery", "pick 6 Henrico", "pick 7 Central Piedmont");
             Assert.Contains("dialog: No Web Connection", Save(run));
             Assert.Contains("** NOT SENT **", run.Do("tap OK"));
+            GameChecks().Records.Single().Data.Questions.Add(new SyteTra.Core.Models.Question { Type = SyteTra.Core.Models.QuestionType.Number, DtoName = "EstimatedWeight", Answer = "" });
             Assert.Contains("dialog: Game Check Sent - Your saved harvest has been sent.", run.Do("online"));
             Assert.Contains("Conf Number | GC5002", run.Do("tap OK", "drawer", "tap Harvest History"));
         }

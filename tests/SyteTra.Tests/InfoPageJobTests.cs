@@ -126,6 +126,7 @@ namespace SyteTra.Tests
             Assert.Contains("- Peregrine Falcon |", mine);
             Assert.DoesNotContain("Merlin", mine);
             Assert.Contains("web: " + Url("BIRDSITEURL?site=kiptopeke-state-park"), run.Do("tap More Information", "tap click here"));
+            Assert.Contains("\"eBird Hotspot\"", run.Do("back", "back", "select Back Bay", "tap More Information")); // a link with no fee
         }
 
         [Fact]

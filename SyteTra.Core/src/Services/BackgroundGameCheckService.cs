@@ -84,6 +84,7 @@ namespace SyteTra.Core.Services
             }
             catch
             {
+                throw;
             }
         }
 
@@ -232,6 +233,7 @@ namespace SyteTra.Core.Services
             }
             catch (Exception)
             {
+                throw;
             }
         }
     }

@@ -546,7 +546,7 @@ namespace SyteTra.Core.Services
                                 // An answer starting with "0" is sent as the raw string so leading
                                 // zeros survive: "007" goes out as "007", not 7. This also sends
                                 // values like "0.5" as text.
-                                if (numberAnswer.Substring(0, 1) == "0")
+                                if (numberAnswer.StartsWith("0", StringComparison.Ordinal))
                                 {
                                     data.Add(question.DtoName, numberAnswer);
                                 }

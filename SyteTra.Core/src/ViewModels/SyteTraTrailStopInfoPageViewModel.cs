@@ -214,8 +214,11 @@ namespace SyteTra.Core.ViewModels
                 if (Equals(_trailStop, value)) return;
                 _trailStop = value;
                 OnPropertyChanged(nameof(TrailStop));
+                OnPropertyChanged(nameof(IsEBirdLinkVisible));
             }
         }
+
+        public bool IsEBirdLinkVisible => !string.IsNullOrEmpty(TrailStop?.EBirdLink);
 
         public bool ShowMoreInformation
         {

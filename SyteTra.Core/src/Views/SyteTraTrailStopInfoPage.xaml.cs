@@ -330,7 +330,7 @@ namespace SyteTra.Core.Views
                 FontAttributes = FontAttributes.Bold,
                 FontFamily = boldFont
             };
-            ebirdHeader.SetBinding(VisualElement.IsVisibleProperty, "TrailStop.FeeRequired");
+            ebirdHeader.SetBinding(VisualElement.IsVisibleProperty, "IsEBirdLinkVisible");
             MoreInformation.Children.Add(ebirdHeader);
 
             var ebirdLink = new Label
@@ -341,7 +341,7 @@ namespace SyteTra.Core.Views
             };
             ebirdLink.SetBinding(Label.TextProperty, "TrailStop.EBirdLink");
             ebirdLink.SetDynamicResource(Label.TextColorProperty, "BasicTextColor");
-            ebirdLink.SetBinding(VisualElement.IsVisibleProperty, "TrailStop.FeeRequired");
+            ebirdLink.SetBinding(VisualElement.IsVisibleProperty, "IsEBirdLinkVisible");
             var ebirdTap = new TapGestureRecognizer();
             ebirdTap.SetBinding(TapGestureRecognizer.CommandProperty, "PressEbirdLinkCommand");
             ebirdLink.GestureRecognizers.Add(ebirdTap);
